@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyInSeconds : MonoBehaviour
+{
+	void Start()
+	{
+		Destroy(gameObject, 1.0f);
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using System.IO;
+
+public static class FileTools {
+	public static string Read(string path) {
+		string text = string.Empty;
+		text = File.ReadAllText(path);
+		return text;
+	}
+	
+	public static void Write( string path, string contents ) {
+		File.WriteAllText ( path, contents );
+	}
+	
+	public static bool Exists( string path ) {
+		return File.Exists ( path );
+	}
+}
