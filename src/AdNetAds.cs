@@ -21,7 +21,7 @@ public class AdNetAds : MonoBehaviour
 
 	// private
 	private bool			adLoaded;
-	private string 			servicePath = "http://ads.adnetbroker.com/";
+	public string 			servicePath = "http://ads.adnetbroker.com/";
 	private string 			platform = string.Empty;
 	private Texture2D 		adTexture;
 	private XmlDocument 	adData;

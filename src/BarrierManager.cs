@@ -67,11 +67,11 @@ public class BarrierManager : MonoBehaviour
 				}
 
 				if (Input.GetMouseButtonDown (Constants.JKeyRepair)) {
-						On_ButtonDown ("Repair");
+						On_ButtonDown ("RepairButton");
 				}
 
 				if (Input.GetMouseButtonUp (Constants.JKeyRepair)) {
-						On_ButtonUp ("Repair");
+						On_ButtonUp ("RepairButton");
 				}
 		}
 

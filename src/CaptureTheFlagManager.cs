@@ -49,7 +49,7 @@ public class CaptureTheFlagManager : LevelManager, IGUI
 
 	void Update()
 	{
-		bool condition = (levelState != LevelState.Invalid) && IsMasterClient() && IsStateTimeOver();
+		bool condition = (levelState != LevelState.None) && IsMasterClient() && IsStateTimeOver();
 		if(condition)
 		{
 			if (levelState == LevelState.PlayingWave)
@@ -135,7 +135,7 @@ public class CaptureTheFlagManager : LevelManager, IGUI
 	{
 		GUI.skin = skin;
 
-		if (levelState == LevelState.Invalid)
+		if (levelState == LevelState.None)
 		{
 			OnGUIGettingInfo();
 		}

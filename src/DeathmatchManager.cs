@@ -133,7 +133,7 @@ public class DeathmatchManager : LevelManager, IGUI
 		GUI.skin.button.fontSize = DGUI.FontSize3XLarge;
 
 		if (isWinnerOn) {
-			DGUI.Box (8, 7, 24, 6);
+			DGUI.Box (8, 7, 24, 6, string.Empty);
 
 			GUI.skin.label.alignment = TextAnchor.UpperCenter;
 			DGUI.Label (8, 8.5f, 24, 6, winningPlayer.name + " WINS");
@@ -150,7 +150,7 @@ public class DeathmatchManager : LevelManager, IGUI
 	}
 
 	void OnGUIScoreBoard(){
-		DGUI.Box (6, 1, 28, 17);
+		DGUI.Box (6, 1, 28, 17, string.Empty);
 
 		GUI.skin.label.fontSize = DGUI.FontSize3XLarge;
 		GUI.skin.label.alignment = TextAnchor.MiddleLeft;

@@ -161,7 +161,7 @@ public class HostageRescueManager : LevelManager, IGUI
 		GUI.skin.button.fontSize = DGUI.FontSize3XLarge;
 
 		if (isWinnerOn) {
-			DGUI.Box (8, 7, 24, 6);
+			DGUI.Box (8, 7, 24, 6, string.Empty);
 
 			GUI.skin.label.alignment = TextAnchor.UpperCenter;
 			switch (winningTeam) {
@@ -188,7 +188,7 @@ public class HostageRescueManager : LevelManager, IGUI
 	}
 
 	void OnGUIScoreBoard(){
-		DGUI.Box (1, 1, 38, 17);
+		DGUI.Box (1, 1, 38, 17, string.Empty);
 
 		GUI.skin.label.fontSize = DGUI.FontSize3XLarge;
 		GUI.skin.label.alignment = TextAnchor.MiddleLeft;

@@ -127,6 +127,11 @@ public class NetworkManager : Photon.MonoBehaviour {
 
 	
 	[RPC]
+	public void SyncBarrierHealth(int barrierId, float health){
+		BarrierManager.GetBarrierById(barrierManagers, barrierId).SetBarrierHealth(health, true);
+	}
+
+	[RPC]
 	public void SyncPlayerProperties(Hashtable data){
 		PlayerManager.me.RestorePlayerProperties (data);
 	}

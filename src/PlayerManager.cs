@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public class PlayerData
 {
@@ -443,6 +444,13 @@ public class PlayerManager : MonoBehaviour
 				case PlayerParams.flag:
 					if(GetPlayer(playerID).networkSWAT != null)
 						GetPlayer(playerID).networkSWAT.SetFlag((int)value);
+					break;
+				case PlayerParams.isInvulneranble:
+					if(GetPlayer(playerID).networkSWAT != null && (bool)value)
+					{
+						GetPlayer(playerID).networkSWAT.isInvulnerable = true;
+						GetPlayer(playerID).networkSWAT.vulnerabilityStarted = Time.time;
+					}
 					break;
 			}
 		}

@@ -1,0 +1,5 @@
+// Anything GUIDrawer draws: OnDGUI runs inside its OnGUI.
+public interface IGUI
+{
+	void OnDGUI();
+}
