@@ -138,7 +138,7 @@ namespace UnityEngine
 			foreach (Transform child in st.children.ToArray())
 			{
 				GameObject cc = CopyTree(child.gameObject, map, pairs);
-				cc.transform.SetParent(t, false);
+				cc.transform.Attach(t);
 			}
 			return go;
 		}

@@ -1,0 +1,139 @@
+// Stand-in for the Unity engine's Input, KeyCode, Touch, TouchPhase, Screen and Time; the host feeds
+// input and advances time (Host.cs).
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		BackQuote = 96,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		Delete = 127,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+		Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+		JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4,
+		JoystickButton5, JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9,
+		JoystickButton10, JoystickButton11, JoystickButton12, JoystickButton13, JoystickButton14,
+		JoystickButton15, JoystickButton16, JoystickButton17, JoystickButton18, JoystickButton19,
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public static class Input
+	{
+		internal static readonly List<KeyCode> KeysDownThisFrame = new List<KeyCode>();
+		internal static readonly List<(KeyCode key, int action)> pending = new List<(KeyCode, int)>();   // 2 tap, 1 hold, 0 release
+		internal static readonly List<(string name, bool down)> pendingButtons = new List<(string, bool)>();
+		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+		internal static Touch[] touchList = new Touch[0];
+		internal static Vector3 mousePositionValue;
+		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		static readonly List<KeyCode> releaseNext = new List<KeyCode>();
+		static readonly HashSet<string> buttonsHeld = new HashSet<string>(), buttonsDown = new HashSet<string>(), buttonsUp = new HashSet<string>();
+
+		public static bool GetKey(KeyCode key) { return held.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
+		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
+		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
+		public static bool GetButton(string name) { return buttonsHeld.Contains(name); }
+		public static bool GetButtonDown(string name) { return buttonsDown.Contains(name); }
+		public static bool GetButtonUp(string name) { return buttonsUp.Contains(name); }
+		public static float GetAxis(string name) { return axes.TryGetValue(name, out float v) ? v : 0f; }
+		public static float GetAxisRaw(string name) { return GetAxis(name); }
+		public static Vector3 mousePosition { get { return mousePositionValue; } }
+		public static int touchCount { get { return touchList.Length; } }
+		public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
+		public static Touch GetTouch(int index) { return touchList[index]; }
+
+		internal static void BeginFrame()
+		{
+			foreach (KeyCode k in releaseNext) if (held.Remove(k)) up.Add(k);
+			releaseNext.Clear();
+			foreach (var (k, action) in pending)
+			{
+				if (action == 0) { if (held.Remove(k)) up.Add(k); continue; }
+				if (held.Add(k)) down.Add(k);
+				if (action == 2) releaseNext.Add(k);
+			}
+			pending.Clear();
+			foreach (var (name, isDown) in pendingButtons)
+			{
+				if (isDown) { if (buttonsHeld.Add(name)) buttonsDown.Add(name); }
+				else if (buttonsHeld.Remove(name)) buttonsUp.Add(name);
+			}
+			pendingButtons.Clear();
+			KeysDownThisFrame.Clear();
+			KeysDownThisFrame.AddRange(down.Where(k => k < KeyCode.Mouse0));
+		}
+
+		internal static void EndFrame()
+		{
+			down.Clear(); up.Clear(); buttonsDown.Clear(); buttonsUp.Clear();
+			KeysDownThisFrame.Clear();
+		}
+
+		internal static void ResetInput()
+		{
+			EndFrame();
+			held.Clear(); releaseNext.Clear(); pending.Clear(); pendingButtons.Clear(); buttonsHeld.Clear(); axes.Clear();
+			touchList = new Touch[0];
+			mousePositionValue = Vector3.zero;
+		}
+	}
+
+	public static class Screen
+	{
+		public static int width { get; internal set; } = 1280;
+		public static int height { get; internal set; } = 720;
+	}
+
+	public static class Time
+	{
+		static double timeValue, unscaledValue;
+		static float delta, unscaledDelta;
+
+		public static float time { get { return (float)timeValue; } }
+		public static float deltaTime { get { return delta; } }
+		public static float smoothDeltaTime { get { return delta; } }
+		public static float unscaledTime { get { return (float)unscaledValue; } }
+		public static float unscaledDeltaTime { get { return unscaledDelta; } }
+		public static float realtimeSinceStartup { get { return (float)unscaledValue; } }
+		public static float timeScale { get; set; } = 1f;
+		public static int frameCount { get; private set; }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+
+		internal static void Advance(float frameTime)
+		{
+			unscaledDelta = frameTime;
+			delta = frameTime * timeScale;
+			timeValue += delta;
+			unscaledValue += frameTime;
+			frameCount++;
+		}
+
+		internal static void ResetTime()
+		{
+			timeValue = unscaledValue = 0;
+			delta = unscaledDelta = 0f;
+			timeScale = 1f;
+			frameCount = 0;
+			fixedDeltaTime = 0.02f;
+		}
+	}
+}
