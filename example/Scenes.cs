@@ -186,6 +186,8 @@ public static class Scenes
 			behavior.bulletsLeft = 30;
 			behavior.ammo = 90;
 		}
+		weapons.primaryWeapon = weapons.currentWeapon = 8;
+		weapons.secondaryWeapon = 12;
 		GameObject cam = Obj("Main Camera", player, 0, 0.7f, 0);
 		cam.tag = "MainCamera";
 		cam.AddComponent<Camera>();

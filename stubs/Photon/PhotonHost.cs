@@ -55,9 +55,11 @@ public static class PhotonHost
 	}
 
 	// masterId -1: the local player is Photon's master; any other id is master once added with AddPlayer.
+	// Players added before joining are already in the room.
 	public static PhotonPlayer JoinRoom(int localId = 1, string name = "Player", int masterId = -1)
 	{
-		players.Clear();
+		players.Remove(local.ID);
+		if (players.ContainsKey(localId)) throw new InvalidOperationException("PhotonHost.JoinRoom(" + localId + "): id taken");
 		local = new PhotonPlayer(localId, name, true);
 		players[localId] = local;
 		PhotonHost.masterId = masterId == -1 ? localId : masterId;
@@ -75,12 +77,13 @@ public static class PhotonHost
 		RoomsLeft++;
 	}
 
+	// In a room: a player joins (OnPhotonPlayerConnected). Before JoinRoom: a player already in the room joined next.
 	public static PhotonPlayer AddPlayer(int id, string name)
 	{
-		if (!inRoom || players.ContainsKey(id)) throw new InvalidOperationException("PhotonHost.AddPlayer(" + id + "): not in a room or id taken");
+		if (players.ContainsKey(id)) throw new InvalidOperationException("PhotonHost.AddPlayer(" + id + "): id taken");
 		PhotonPlayer player = new PhotonPlayer(id, name, false);
 		players[id] = player;
-		Host.Broadcast("OnPhotonPlayerConnected", player);
+		if (inRoom) Host.Broadcast("OnPhotonPlayerConnected", player);
 		return player;
 	}
 
