@@ -196,7 +196,8 @@ public static class Scenes
 		GameObject weaponCam = Obj("Weapon Camera", cam);
 		fpsPlayer.weaponCam = weaponCam.AddComponent<Camera>();
 
-		GameObject radar = Obj("Radar", fps);
+		// The radar moves with the player: MapManager draws the player's icon at its own position.
+		GameObject radar = Obj("Radar", player);
 		GameObject radarCam = Obj("Radar Camera", radar, 0, 0, -1);
 		GameObject map = Obj("Map", radar);
 		map.AddComponent<MeshRenderer>().sharedMaterial = Mat("Map");
@@ -316,7 +317,10 @@ public static class Scenes
 		tools.SetActive(false);
 		roots.Add(tools);
 		tools.AddComponent<Mivalix.GameConsole>().isConsoleEnabled = true;
-		tools.AddComponent<ScreenshotManager>();
+		// Its own object: ScreenshotManager keeps the first one over level loads and destroys a later one's object.
+		GameObject screenshots = Obj("Screenshots", null);
+		roots.Add(screenshots);
+		screenshots.AddComponent<ScreenshotManager>();
 
 		if (mode == GameMode.CaptureTheFlag)
 		{

@@ -167,7 +167,7 @@ public class FlagManager : MonoBehaviour, IGUI
 		public void OnDGUI ()
 		{
 				GUI.skin = skin;
-				if (LevelManager.instance != null & flagTeam == Team.Red) {
+				if (LevelManager.instance != null & PlayerManager.GetTeam (PhotonNetwork.player.ID) == flagTeam) {
 						if (carryingPlayer != null) {
 								if ((PlayerManager.GetPlayer (carryingPlayer.photonView.ownerId).team == Team.Blue &&
 							    		PlayerManager.GetTeam (PhotonNetwork.player.ID) == Team.Red) ||
@@ -201,6 +201,7 @@ public class FlagManager : MonoBehaviour, IGUI
 								Team playerTeam = PlayerManager.GetPlayer (player.photonView.ownerId).team;
 								if (CanBePickedUpBy (player)) {
 										OnPickup (player);
+										returnTimer = -1f;
 
 										BigFlag.SetActive (false);
 										SmallFlag.SetActive (player.photonView.ownerId != PhotonNetwork.player.ID);

@@ -87,6 +87,7 @@ public class LightBulbs : MonoBehaviour {
 					}
 				}
 			} else {
+				lights = null;
 				Debug.Log( "Light data does not exist in Resources folder!" );
 			}
 		}

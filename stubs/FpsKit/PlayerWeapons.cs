@@ -14,6 +14,14 @@ public class PlayerWeapons : MonoBehaviour
 		get { return currentWeapon >= 0 && currentWeapon < weaponOrder.Length && weaponOrder[currentWeapon] != null ? weaponOrder[currentWeapon].GetComponent<WeaponBehavior>() : null; }
 	}
 
+	// The game stores the equipped weapons (ShopManager); the player starts with them in hand.
+	void Start()
+	{
+		primaryWeapon = PlayerPrefs.GetInt("EquippedPrimaryWeaponsIndex", primaryWeapon);
+		secondaryWeapon = PlayerPrefs.GetInt("EquippedSecondaryWeaponsIndex", secondaryWeapon);
+		Select(primaryWeapon);
+	}
+
 	public bool IsPrimarySelected() { return currentWeapon == primaryWeapon; }
 
 	// The slot (primary or secondary) that held oldIndex now holds newIndex, which is selected.

@@ -55,10 +55,11 @@ public static class PhotonHost
 	}
 
 	// masterId -1: the local player is Photon's master; any other id is master once added with AddPlayer.
-	// Players added before joining are already in the room.
+	// Players added while not in a room are already in the room joined; joining again starts a new room.
 	public static PhotonPlayer JoinRoom(int localId = 1, string name = "Player", int masterId = -1)
 	{
-		players.Remove(local.ID);
+		if (inRoom) players.Clear();
+		else players.Remove(local.ID);
 		if (players.ContainsKey(localId)) throw new InvalidOperationException("PhotonHost.JoinRoom(" + localId + "): id taken");
 		local = new PhotonPlayer(localId, name, true);
 		players[localId] = local;

@@ -89,7 +89,7 @@ namespace UnityEngine {
 		public static void Box(Rect r, GUIContent content, GUIStyle style) => Host.GuiDrawn("Box", r, Text(content), content?.image);
 
 		public static void DrawTexture(Rect r, Texture image) => Host.GuiDrawn("Texture", r, Name(image), image);
-		public static void DrawTextureWithTexCoords(Rect r, Texture image, Rect texCoords) => Host.GuiDrawn("Texture", r, Name(image), image);
+		public static void DrawTextureWithTexCoords(Rect r, Texture image, Rect texCoords) => Host.GuiDrawn("Texture", r, Name(image), image).TexCoords = texCoords;
 
 		public static int SelectionGrid(Rect r, int selected, string[] texts, int xCount) => Host.GuiSelectionGrid(r, selected, texts);
 

@@ -10,6 +10,7 @@ namespace UnityEngine {
 		public string Text;
 		public Rect Rect;
 		public Texture Texture;
+		public Rect TexCoords;	// the part of the texture drawn (DrawTextureWithTexCoords)
 		public Color Color;
 		public bool Enabled;
 		public override string ToString() {
