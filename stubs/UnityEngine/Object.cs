@@ -186,7 +186,7 @@ namespace UnityEngine
 					return boxed;
 				}
 				// Serializable project classes are deep-copied as the engine does; others are shared.
-				if (t.IsSerializable && (t.Namespace == null || !t.Namespace.StartsWith("System")) && t.GetConstructor(Type.EmptyTypes) != null)
+				if (t.IsDefined(typeof(SerializableAttribute), false) && (t.Namespace == null || !t.Namespace.StartsWith("System")) && t.GetConstructor(Type.EmptyTypes) != null)
 				{
 					object n = Activator.CreateInstance(t);
 					map[v] = n;
