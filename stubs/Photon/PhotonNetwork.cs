@@ -9,7 +9,6 @@ public static class PhotonNetwork
 
 	public static PhotonPlayer[] playerList { get { return PhotonHost.players.Values.ToArray(); } }
 
-	public static PhotonPlayer[] otherPlayers { get { return PhotonHost.players.Values.Where(p => !p.isLocal).ToArray(); } }
 
 	public static PhotonPlayer masterClient { get { return inRoom ? PhotonPlayer.Find(PhotonHost.masterId) : null; } }
 

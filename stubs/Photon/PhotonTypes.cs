@@ -45,7 +45,6 @@ public class Room
 	public bool open = true;
 	public bool visible = true;
 
-	public int playerCount { get { return PhotonNetwork.playerList.Length; } }
 
 	internal Room(string name) { this.name = name; }
 }

@@ -82,7 +82,6 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue = "") { return TryGet(key, "string", out JsonNode v) ? v.GetValue<string>() : defaultValue; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
 	public class TextAsset : Object

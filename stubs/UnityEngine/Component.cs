@@ -99,7 +99,6 @@ namespace UnityEngine
 		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 		public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(this, routine); }
-		public void StopAllCoroutines() { Host.StopCoroutines(this, null); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}

@@ -34,7 +34,6 @@ namespace UnityEngine {
 	public class GUIContent {
 		public string text = "";
 		public Texture image;
-		public string tooltip = "";
 		public GUIContent() {}
 		public GUIContent(string text) { this.text = text; }
 		public GUIContent(Texture image) { this.image = image; }
@@ -102,6 +101,5 @@ namespace UnityEngine {
 
 		public static void SetNextControlName(string name) { Host.NextControlName = name; }
 		public static void FocusControl(string name) { Host.FocusedControl = name; }
-		public static string GetNameOfFocusedControl() => Host.FocusedControl ?? "";
 	}
 }

@@ -191,7 +191,6 @@ namespace UnityEngine
 		public static void SetAxis(string name, float value) { Input.axes[name] = value; }
 		public static void SetButton(string name, bool down) { Input.pendingButtons.Add((name, down)); }
 		public static void SetTouches(params Touch[] touches) { Input.touchList = touches ?? new Touch[0]; }
-		public static void SetMousePosition(float x, float y) { Input.mousePositionValue = new Vector3(x, y, 0f); }
 		public static void ScreenSize(int width, int height) { Screen.width = width; Screen.height = height; }
 	}
 }

@@ -25,11 +25,9 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -40,10 +38,9 @@ namespace UnityEngine
 		internal static readonly List<(string name, bool down)> pendingButtons = new List<(string, bool)>();
 		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		internal static Touch[] touchList = new Touch[0];
-		internal static Vector3 mousePositionValue;
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		static readonly List<KeyCode> releaseNext = new List<KeyCode>();
-		static readonly HashSet<string> buttonsHeld = new HashSet<string>(), buttonsDown = new HashSet<string>(), buttonsUp = new HashSet<string>();
+		static readonly HashSet<string> buttonsHeld = new HashSet<string>();
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
@@ -52,14 +49,9 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 		public static bool GetButton(string name) { return buttonsHeld.Contains(name); }
-		public static bool GetButtonDown(string name) { return buttonsDown.Contains(name); }
-		public static bool GetButtonUp(string name) { return buttonsUp.Contains(name); }
 		public static float GetAxis(string name) { return axes.TryGetValue(name, out float v) ? v : 0f; }
-		public static float GetAxisRaw(string name) { return GetAxis(name); }
-		public static Vector3 mousePosition { get { return mousePositionValue; } }
 		public static int touchCount { get { return touchList.Length; } }
 		public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
-		public static Touch GetTouch(int index) { return touchList[index]; }
 
 		internal static void BeginFrame()
 		{
@@ -74,8 +66,8 @@ namespace UnityEngine
 			pending.Clear();
 			foreach (var (name, isDown) in pendingButtons)
 			{
-				if (isDown) { if (buttonsHeld.Add(name)) buttonsDown.Add(name); }
-				else if (buttonsHeld.Remove(name)) buttonsUp.Add(name);
+				if (isDown) buttonsHeld.Add(name);
+				else buttonsHeld.Remove(name);
 			}
 			pendingButtons.Clear();
 			KeysDownThisFrame.Clear();
@@ -84,7 +76,7 @@ namespace UnityEngine
 
 		internal static void EndFrame()
 		{
-			down.Clear(); up.Clear(); buttonsDown.Clear(); buttonsUp.Clear();
+			down.Clear(); up.Clear();
 			KeysDownThisFrame.Clear();
 		}
 
@@ -93,7 +85,6 @@ namespace UnityEngine
 			EndFrame();
 			held.Clear(); releaseNext.Clear(); pending.Clear(); pendingButtons.Clear(); buttonsHeld.Clear(); axes.Clear();
 			touchList = new Touch[0];
-			mousePositionValue = Vector3.zero;
 		}
 	}
 
@@ -105,32 +96,27 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		static double timeValue, unscaledValue;
-		static float delta, unscaledDelta;
+		static double timeValue;
+		static float delta;
 
 		public static float time { get { return (float)timeValue; } }
 		public static float deltaTime { get { return delta; } }
 		public static float smoothDeltaTime { get { return delta; } }
-		public static float unscaledTime { get { return (float)unscaledValue; } }
-		public static float unscaledDeltaTime { get { return unscaledDelta; } }
-		public static float realtimeSinceStartup { get { return (float)unscaledValue; } }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 
 		internal static void Advance(float frameTime)
 		{
-			unscaledDelta = frameTime;
 			delta = frameTime * timeScale;
 			timeValue += delta;
-			unscaledValue += frameTime;
 			frameCount++;
 		}
 
 		internal static void ResetTime()
 		{
-			timeValue = unscaledValue = 0;
-			delta = unscaledDelta = 0f;
+			timeValue = 0;
+			delta = 0f;
 			timeScale = 1f;
 			frameCount = 0;
 			fixedDeltaTime = 0.02f;

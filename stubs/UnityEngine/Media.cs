@@ -64,11 +64,6 @@ namespace UnityEngine {
 			remaining = Math.Max(0f, startTime + remaining - Time.time);
 			paused = true;
 		}
-		public void UnPause() {
-			if (!paused) return;
-			paused = false;
-			startTime = Time.time;
-		}
 		public void Stop() { playing = false; paused = false; }
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { PlayedAtPoint.Add(clip); }
@@ -85,7 +80,6 @@ namespace UnityEngine {
 		bool hasTarget;
 
 		public Vector3 destination { get => hasTarget ? target : transform.position; set => SetDestination(value); }
-		public bool hasPath => hasTarget;
 		public float remainingDistance => hasTarget ? Vector3.Distance(transform.position, target) : 0f;
 		public bool SetDestination(Vector3 p) { target = p; hasTarget = true; return true; }
 		public void Stop() { isStopped = true; }
@@ -109,7 +103,6 @@ namespace UnityEngine {
 		}
 		public static void Log(object message) => Write("", message);
 		public static void Log(object message, Object context) => Write("", message);
-		public static void LogWarning(object message) => Write("Warning: ", message);
 		public static void LogError(object message) => Write("Error: ", message);
 		public static void DrawLine(Vector3 start, Vector3 end) {}
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) {}

@@ -69,14 +69,12 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider { get; set; }
 		public Transform transform { get { return collider?.transform; } }
-		public Rigidbody rigidbody { get { return collider?.attachedRigidbody; } }
 	}
 
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~4;
 		public const int IgnoreRaycastLayer = 4;
-		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		internal static readonly HashSet<(int, int)> overlaps = new HashSet<(int, int)>();
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 
 namespace UnityEngine.Rendering {
 	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
@@ -41,39 +40,7 @@ namespace UnityEngine {
 
 		public void Apply() {}
 
-		// A blank (transparent) RGBA PNG of this size.
-		public byte[] EncodeToPNG() {
-			int ww = Math.Max(1, w), hh = Math.Max(1, h);
-			MemoryStream raw = new MemoryStream();
-			using (ZLibStream z = new ZLibStream(raw, CompressionLevel.Optimal, true)) {
-				byte[] row = new byte[1 + ww * 4];
-				for (int y = 0; y < hh; y++) z.Write(row, 0, row.Length);
-			}
-			MemoryStream png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-			byte[] ihdr = new byte[13];
-			PutBigEndian(ihdr, 0, ww); PutBigEndian(ihdr, 4, hh);
-			ihdr[8] = 8; ihdr[9] = 6;
-			Chunk(png, "IHDR", ihdr);
-			Chunk(png, "IDAT", raw.ToArray());
-			Chunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-
 		static int BigEndian(byte[] b, int i) => (b[i] << 24) | (b[i + 1] << 16) | (b[i + 2] << 8) | b[i + 3];
-		static void PutBigEndian(byte[] b, int i, int v) { b[i] = (byte)(v >> 24); b[i + 1] = (byte)(v >> 16); b[i + 2] = (byte)(v >> 8); b[i + 3] = (byte)v; }
-
-		static void Chunk(Stream s, string type, byte[] data) {
-			byte[] len = new byte[4]; PutBigEndian(len, 0, data.Length);
-			s.Write(len);
-			byte[] body = new byte[4 + data.Length];
-			for (int i = 0; i < 4; i++) body[i] = (byte)type[i];
-			Array.Copy(data, 0, body, 4, data.Length);
-			s.Write(body);
-			byte[] crc = new byte[4]; PutBigEndian(crc, 0, (int)Crc32(body));
-			s.Write(crc);
-		}
-
 		internal static uint Crc32(byte[] data) {
 			uint c = 0xFFFFFFFF;
 			foreach (byte b in data) {
@@ -117,7 +84,6 @@ namespace UnityEngine {
 
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
 		public void SetTexture(string name, Texture t) { textures[name] = t; }
 		public Texture GetTexture(string name) => textures.TryGetValue(name, out Texture t) ? t : null;
 		public void SetTextureOffset(string name, Vector2 o) { offsets[name] = o; }
@@ -177,7 +143,6 @@ namespace UnityEngine {
 
 	public class Camera : Behaviour {
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
 		public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
 
@@ -217,7 +182,6 @@ namespace UnityEngine {
 
 	public class Light : Behaviour {
 		public Color color = Color.white;
-		public float intensity = 1f;
 		public float range = 10f;
 	}
 
@@ -237,7 +201,6 @@ namespace UnityEngine {
 	public static class RenderSettings {
 		public static Color fogColor = Color.gray;
 		public static Color ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
-		public static bool fog;
 	}
 
 	public class Collider2D : Behaviour {
