@@ -310,6 +310,7 @@ public class TeamDeathmatchManager : LevelManager, IGUI
 		{
 			if(current.Value.team == Team.Blue)
 			{
+				blueScore += current.Value.kills;
 				//INSERT ORDERED TO ORDERED LIST
 				int indexToInsert = -1;
 				for(int i=0; i<blueOrderedPlayerList.Count; i++)
@@ -340,6 +341,7 @@ public class TeamDeathmatchManager : LevelManager, IGUI
 		{
 			if(current.Value.team == Team.Red)
 			{
+				redScore += current.Value.kills;
 				//INSERT ORDERED TO ORDERED LIST
 				int indexToInsert = -1;
 				for(int i=0; i<redOrderedPlayerList.Count; i++)
@@ -367,7 +369,6 @@ public class TeamDeathmatchManager : LevelManager, IGUI
 			// BLUE TEAM TITLE
 		GUI.color = blueColor;
 		DGUI.Label(3,2, 12,2, "BLUE", DGUI.HAlign.LEFT);
-		// blueScore and redScore are never changed, so both headers show 0.
 		DGUI.Label(19,2, 2,2, blueScore.ToString(), DGUI.HAlign.CENTER);
 
 			// PLAYER NAME TITLE

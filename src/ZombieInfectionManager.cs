@@ -261,6 +261,7 @@ public class ZombieInfectionManager : LevelManager, IGUI
 		{
 			if(current.Value.team == Team.Blue)
 			{
+				blueScore += current.Value.kills;
 				//INSERT ORDERED TO ORDERED LIST
 				int indexToInsert = -1;
 				for(int i=0; i<blueOrderedPlayerList.Count; i++)
@@ -292,6 +293,7 @@ public class ZombieInfectionManager : LevelManager, IGUI
 		{
 			if(current.Value.team == Team.Red)
 			{
+				redScore += current.Value.kills;
 				//INSERT ORDERED TO ORDERED LIST
 				int indexToInsert = -1;
 				for(int i=0; i<redOrderedPlayerList.Count; i++)
@@ -319,7 +321,6 @@ public class ZombieInfectionManager : LevelManager, IGUI
 		// BLUE TEAM TITLE
 		GUI.color = blueColor;
 		DGUI.Label(3,2, 12,2, "SOLDIERS", DGUI.HAlign.LEFT);
-		// Both team scores stay 0 and are never worked out.
 		DGUI.Label(19,2, 2,2, blueScore.ToString(), DGUI.HAlign.CENTER);
 		
 		// PLAYER NAME TITLE

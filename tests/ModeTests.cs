@@ -166,6 +166,27 @@ public class ModeTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// Each team header, drawn right after its title, shows the team's total kills.
+	[Theory]
+	[InlineData("teamdeathmatch", "BLUE", "RED")]
+	[InlineData("zombieinfection", "SOLDIERS", "INFECTED")]
+	public void ScoreboardTeamHeadersShowTheTeamsKills(string mode, string blue, string red)
+	{
+		Begin(mode, Team.Red);
+		PhotonHost.AddPlayer(3, "Cid");
+		PhotonHost.Spawn("Player", 3, new Vector3(8, 0, 5), Quaternion.identity);
+		PlayerManager.SetTeam(3, Team.Red);
+		PlayerManager.SetKillCount(1, 2);
+		PlayerManager.SetKillCount(2, 3);
+		PlayerManager.SetKillCount(3, 4);
+		Host.PressKey(KeyCode.Escape);
+		Host.Step(2);
+		string Header(string title) => Host.Drawn.SkipWhile(d => d.Text != title).ElementAt(1).Text;
+		Assert.Equal("2", Header(blue));
+		Assert.Equal("7", Header(red));
+		Assert.Empty(Host.Exceptions);
+	}
+
 	[Theory]
 	[InlineData(3, 1, Team.Blue, 400, "BLUE</color> TEAM WINS")]
 	[InlineData(2, 2, Team.None, 0, "IT'S A DRAW")]
