@@ -289,7 +289,8 @@ public class PlayerManager : MonoBehaviour
 		if(playerID == LevelManager.instance.master)
 			return false;
 		
-		foreach(KeyValuePair<int, PlayerData> p in me.playerData)
+		// Lowest id first, so that every client picks the same player whatever order they registered in.
+		foreach(KeyValuePair<int, PlayerData> p in new SortedDictionary<int, PlayerData>(me.playerData))
 		{
 			if (p.Value.busy == false)
 				return p.Key == playerID;

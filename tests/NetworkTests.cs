@@ -334,8 +334,8 @@ public class NetworkTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// The master leaving through the menu marks itself busy and hands over; the first free player takes it
-	// and another claim is logged with the new master's name.
+	// The master leaving through the menu marks itself busy and hands over. Only the free player with the
+	// lowest id claims, whatever order each client registered the avatars in, and the round still ends.
 	[Fact]
 	public void MasterLeavingHandsOverToTheFirstFreePlayer()
 	{
@@ -347,15 +347,29 @@ public class NetworkTests
 		Assert.InRange(busy, 0, PhotonHost.Sent.FindIndex(r => r.Method == "TransferMaster"));
 		Assert.Equal(1, PhotonHost.RoomsLeft);
 
+		Scenes.Start("deathmatch", localId: 3, masterId: 1);
+		PhotonHost.AddPlayer(2, "Bob");
+		Host.Step();
+		PhotonHost.Spawn("Player", 2, Vector3.one, Quaternion.identity);
+		PhotonHost.Spawn("Player", 1, Vector3.zero, Quaternion.identity);
+		Host.Step();
+		PhotonHost.Deliver(1, 1, "SyncPlayerProperty", 1, (int)PlayerParams.busy, true);
+		PhotonHost.Deliver(1, 1, "TransferMaster");
+		Assert.Null(LastSent("IamNewMaster"));
+		PhotonHost.Deliver(2, 1, "IamNewMaster", 2);
+		Host.Step();
+		Assert.Equal(2, LevelManager.instance.master);
+		Assert.True(Host.Drew("Master switched to faster one, Bob"));
+
 		JoinAsTwo();
 		PhotonHost.Deliver(1, 1, "SyncPlayerProperty", 1, (int)PlayerParams.busy, true);
 		PhotonHost.Deliver(1, 1, "TransferMaster");
 		Assert.Equal(2, LevelManager.instance.master);
 		Assert.Equal(2, LastSent("IamNewMaster").Args[0]);
-		PhotonHost.Deliver(3, 1, "IamNewMaster", 3);
-		Host.Step();
-		Assert.Equal(3, LevelManager.instance.master);
-		Assert.True(Host.Drew("Master switched to faster one, Carl"));
+		Host.FrameTime = 0.25f;
+		Host.Run(101f);
+		Assert.Equal(LevelState.End, LevelManager.instance.levelState);
+		Assert.NotNull(LastSent("EndGame"));
 		Assert.Empty(Host.Exceptions);
 	}
 }
