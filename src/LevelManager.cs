@@ -168,6 +168,7 @@ public class LevelManager : Photon.MonoBehaviour, IGUI
 		{
 		case RoomParams.LevelState:
 			levelState = (LevelState)value;
+			UpdateButtons();
 			break;
 		case RoomParams.WinsRed:
 			winsRed = value;

@@ -304,7 +304,8 @@ public class PlayerTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// The pad's repair button needs the repair area; the skip button works only between waves; kills count.
+	// The pad's repair button needs the repair area; the skip button works only between waves, shown when that
+	// state arrives; kills count.
 	[Fact]
 	public void PadRepairSkipAndZombieKills()
 	{
@@ -320,14 +321,13 @@ public class PlayerTests
 		Assert.Equal(100f, barrier.Health);
 
 		Assert.False(EasyButton.Down("SkipButton"));
-		L.SetRoomProperty(RoomParams.LevelState, (int)LevelState.BetweenWaves);
-		L.UpdateButtons();
+		PhotonHost.AddPlayer(2, "Bob");
+		PhotonHost.Deliver(2, 1, "SyncRoomProperty", (int)RoomParams.LevelState, (int)LevelState.BetweenWaves);
 		Assert.True(EasyButton.Down("SkipButton"));
 		Assert.Equal(SurvivalManager.me.fastBreakTimeScale, Time.timeScale);
 		EasyButton.Up("SkipButton");
 		Assert.Equal(1f, Time.timeScale);
 
-		PhotonHost.AddPlayer(2, "Bob");
 		PhotonHost.Deliver(2, 1, "ScoreUpdate", 50f, 1);
 		Assert.Equal(1, SurvivalManager.me.killedZombies);
 		Assert.Equal(60, L.coins);
