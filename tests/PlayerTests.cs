@@ -116,6 +116,43 @@ public class PlayerTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// A GUI button and sprite placed in the level: a touch maps through the orthographic GUICamera onto the
+	// button's Renderer or the sprite's Collider2D, and only the object under it answers.
+	[Fact]
+	public void CrossPlatformInputAnswersForTheTouchedObjectOnly()
+	{
+		Start("deathmatch");
+		GameObject cam = new GameObject("GUI Camera") { tag = "GUICamera" };
+		cam.transform.position = new Vector3(100, 0, -10);
+		cam.AddComponent<Camera>().orthographic = true;
+		GameObject button = new GameObject("Button");
+		button.transform.position = new Vector3(100, 0, 0);
+		button.AddComponent<MeshRenderer>();
+		GameObject sprite = new GameObject("Sprite");
+		sprite.transform.position = new Vector3(103, 0, 0);
+		sprite.AddComponent<Collider2D>();
+		Vector2 onButton = new Vector2(640, 360), onSprite = new Vector2(856, 360), corner = new Vector2(10, 10);
+		void Touch(TouchPhase phase, Vector2 at) { Host.SetTouches(new Touch { phase = phase, position = at }); }
+
+		Assert.False(CrossPlatformInput.IsObjectClickedDown(button));
+		Touch(TouchPhase.Began, onButton);
+		Assert.True(CrossPlatformInput.IsObjectClickedDown(button));
+		Assert.False(CrossPlatformInput.IsObjectClickedDown(sprite, false));
+		Touch(TouchPhase.Stationary, onSprite);
+		Assert.True(CrossPlatformInput.IsObjectClicked(sprite, false));
+		Assert.False(CrossPlatformInput.IsObjectClicked(button));
+		Assert.True(CrossPlatformInput.IsObjectClickedCanceled(button));
+		Assert.False(CrossPlatformInput.IsObjectClickedCanceled(sprite, false));
+		Touch(TouchPhase.Ended, corner);
+		Assert.False(CrossPlatformInput.IsObjectClickedUp(button));
+		Assert.False(CrossPlatformInput.IsObjectClickedUp(sprite, false));
+		Touch(TouchPhase.Ended, onButton);
+		Assert.True(CrossPlatformInput.IsObjectClickedUp(button));
+		button.SetActive(false);
+		Assert.False(CrossPlatformInput.IsObjectClickedUp(button));
+		Assert.Empty(Host.Exceptions);
+	}
+
 	[Fact]
 	public void HealthPackButtonUsesOneBoughtPackToHeal()
 	{

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's rendering types: Texture, Texture2D, Material, Shader, Renderer (Mesh/Skinned),
-// Camera (pinhole projection), Light, TextMesh, LODGroup, ParticleSystem, RenderSettings, Collider2D.
+// Camera (pinhole or orthographic projection), Light, TextMesh, LODGroup, ParticleSystem, RenderSettings, Collider2D.
 // Nothing is drawn; the values are kept so the game and the host can read them back.
 using System;
 using System.Collections.Generic;
@@ -160,22 +160,25 @@ namespace UnityEngine {
 
 		public static Camera[] allCameras => new List<Camera>(Live()).ToArray();
 
-		// Pinhole camera over the whole screen: screen x,y in pixels (origin bottom left), z = distance along forward.
+		public bool orthographic;
+		public float orthographicSize = 5f;
+
+		// Pinhole camera over the whole screen (orthographic: the screen spans the position ± orthographicSize
+		// vertically): screen x,y in pixels (origin bottom left), z = distance along forward.
 		public Vector3 WorldToScreenPoint(Vector3 p) {
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
 			float sw = Screen.width, sh = Screen.height;
-			float t = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			float z = local.z;
-			float d = Math.Abs(z) < 1e-6f ? 1e-6f : z;
-			float ny = local.y / (d * t), nx = local.x / (d * t * sw / sh);
+			float h = orthographic ? orthographicSize : (Math.Abs(z) < 1e-6f ? 1e-6f : z) * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float ny = local.y / h, nx = local.x / (h * sw / sh);
 			return new Vector3((nx + 1) * 0.5f * sw, (ny + 1) * 0.5f * sh, z);
 		}
 
 		public Vector3 ScreenToWorldPoint(Vector3 s) {
 			float sw = Screen.width, sh = Screen.height;
-			float t = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float h = orthographic ? orthographicSize : s.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			float nx = s.x / sw * 2 - 1, ny = s.y / sh * 2 - 1;
-			Vector3 local = new Vector3(nx * s.z * t * sw / sh, ny * s.z * t, s.z);
+			Vector3 local = new Vector3(nx * h * sw / sh, ny * h, s.z);
 			return transform.position + transform.rotation * local;
 		}
 	}
