@@ -277,9 +277,9 @@ public static class Scenes
 		}
 		manager.skin = skin;
 		GameObject spawns = Obj("Spawn Points", level);
-		manager.spawnPoints = new Transform[4];
+		manager.playerSpawnPoints = new Transform[4];
 		for (int i = 0; i < 4; i++)
-			manager.spawnPoints[i] = Obj("SpawnPoint" + i, spawns, -30 + 20 * i, 0, -30).transform;
+			manager.playerSpawnPoints[i] = Obj("SpawnPoint" + i, spawns, -30 + 20 * i, 0, -30).transform;
 
 		GameObject network = Obj("Network", null);
 		network.SetActive(false);
@@ -375,7 +375,7 @@ public static class Scenes
 		// A survival level has the player in it from the start: no mode manager spawns him.
 		if (mode == GameMode.Survival)
 		{
-			GameObject player = PhotonNetwork.Instantiate("Player", manager.spawnPoints[0].position, Quaternion.identity, 0);
+			GameObject player = PhotonNetwork.Instantiate("Player", manager.playerSpawnPoints[0].position, Quaternion.identity, 0);
 			manager.fpsPlayer = player.GetComponentInChildren<FPSPlayer>();
 			manager.playerWeapons = player.GetComponentInChildren<PlayerWeapons>();
 		}

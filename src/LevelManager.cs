@@ -13,7 +13,7 @@ public class LevelManager : Photon.MonoBehaviour, IGUI
 	public GameObject rescueZone;
 	public ConnectionManager connectionManager;
 	public ShopManager shopManager;
-	public Transform[] spawnPoints;
+	public Transform[] playerSpawnPoints;
 	public string playerPrefabName = "Player";
 	public float respawnTime = 5f;
 	public float invulnerableTime = 3f;
@@ -139,7 +139,7 @@ public class LevelManager : Photon.MonoBehaviour, IGUI
 
 	Transform GetSpawnPoint()
 	{
-		return spawnPoints[Random.Range(0, spawnPoints.Length)];
+		return playerSpawnPoints[Random.Range(0, playerSpawnPoints.Length)];
 	}
 	#endregion ACTIONS
 
