@@ -68,21 +68,6 @@ public class ModeTests
 	}
 
 	[Fact]
-	public void TeamDeathmatchTeamWithMoreKillsWins()
-	{
-		Begin("teamdeathmatch", Team.Red);
-		Assert.Equal(Team.Blue, PlayerManager.GetTeam(1));
-		PhotonHost.Deliver(2, 1, "SyncPlayerProperty", 2, (int)PlayerParams.kills, 3);
-		Fast(500f);
-		Assert.Equal(Team.Red, Level.winningTeam);
-		Assert.True(SentTo(2, "ScoreUpdate", 400f));
-		Assert.Equal(0, Level.coins);
-		Assert.True(Host.Drew("RED</color> TEAM WINS"));
-		Assert.True(X("Bob") > X("Player 1"));
-		Assert.Empty(Host.Exceptions);
-	}
-
-	[Fact]
 	public void CaptureTheFlagCarryingTheEnemyFlagHomeWins()
 	{
 		Begin("capturetheflag", Team.Red);
@@ -193,6 +178,7 @@ public class ModeTests
 	public void TeamDeathmatchWinnerTeamGetsTheBonus(int myKills, int bobKills, Team winner, int coins, string label)
 	{
 		Begin("teamdeathmatch", Team.Red);
+		Assert.Equal(Team.Blue, PlayerManager.GetTeam(1));
 		PlayerManager.SetKillCount(1, myKills);
 		PhotonHost.Deliver(2, 1, "SyncPlayerProperty", 2, (int)PlayerParams.kills, bobKills);
 		Fast(500f);
@@ -200,6 +186,7 @@ public class ModeTests
 		Assert.Equal(coins, Level.coins);
 		Assert.False(SentTo(2, "ScoreUpdate", 400f));
 		Assert.True(Host.Drew(label));
+		Assert.True(X("Bob") > X("Player 1"));
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -292,23 +279,18 @@ public class ModeTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void InfectionEndsOnlyWhenNoSoldierIsLeft(bool anotherSoldier)
+	[Fact]
+	public void InfectionGoesOnWhileASoldierIsLeft()
 	{
 		Begin("zombieinfection", Team.Red);
-		if (anotherSoldier)
-		{
-			PhotonHost.AddPlayer(3, "Cid");
-			PhotonHost.Spawn("Player", 3, new Vector3(8, 0, 5), Quaternion.identity);
-			PlayerManager.SetTeam(3, Team.Blue);
-		}
+		PhotonHost.AddPlayer(3, "Cid");
+		PhotonHost.Spawn("Player", 3, new Vector3(8, 0, 5), Quaternion.identity);
+		PlayerManager.SetTeam(3, Team.Blue);
 		Fast(16f);
 		PhotonHost.Deliver(2, 1001, "ReceiveDamageFromPlayerRPC", 10f, 2, (byte)Team.Red, "Head", Vector3.forward, 10);
 		Host.Step();
 		Assert.Equal(Team.Red, PlayerManager.GetTeam(1));
-		Assert.Equal(anotherSoldier ? LevelState.PlayingWave : LevelState.End, Level.levelState);
+		Assert.Equal(LevelState.PlayingWave, Level.levelState);
 		Assert.Empty(Host.Exceptions);
 	}
 

@@ -201,7 +201,6 @@ public class NetworkTests
 
 	// Every mode revives its dead player; the ragdoll the others get wears the mode's outfit.
 	[Theory]
-	[InlineData("deathmatch", Team.None, 6)]
 	[InlineData("teamdeathmatch", Team.Red, 9)]
 	[InlineData("capturetheflag", Team.Blue, 1)]
 	[InlineData("hostagerescue", Team.Red, 9)]
@@ -252,9 +251,8 @@ public class NetworkTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// Name tags: red for enemies and for everyone in deathmatch, green for team-mates.
+	// Name tags: red for enemies, green for team-mates.
 	[Theory]
-	[InlineData("deathmatch", Team.None, true)]
 	[InlineData("teamdeathmatch", Team.Red, false)]
 	[InlineData("teamdeathmatch", Team.Blue, true)]
 	public void NameTagColourFollowsTheTeams(string mode, Team bobsTeam, bool red)

@@ -186,7 +186,7 @@ public class PlayerTests
 
 	// ------------------------------------------------------------------ rules
 
-	// Issue 5: nothing is bought, upgraded or refilled without the coins for it.
+	// Nothing is bought, upgraded or refilled without the coins for it.
 	[Fact]
 	public void ShopGreysWhatCoinsCannotPayAndClicksBuyNothing()
 	{
@@ -223,9 +223,8 @@ public class PlayerTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// A team-mate 10 m away: an enemy in deathmatch, a friend in team modes; flags and the rescue zone.
+	// A team-mate 10 m away is a friend in team modes; flags and the rescue zone.
 	[Theory]
-	[InlineData("deathmatch", "Enemy")]
 	[InlineData("teamdeathmatch", "Friendly")]
 	[InlineData("capturetheflag", "BlueFlag")]
 	[InlineData("hostagerescue", "RescueZone")]

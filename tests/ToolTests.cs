@@ -119,21 +119,7 @@ public class ToolTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// 20 light tint
-	[Fact]
-	public void RemotePlayerIsTintedByTheLevelsLightData()
-	{
-		Scenes.Start("deathmatch");
-		Host.Step();
-		// level1's grid: root (-10,0,-10), cells of 20; the cell at z 10 is red.
-		GameObject bob = SpawnRemote(new Vector3(-10, 0, 10));
-		Color c = BodyMaterial(bob).color;
-		Assert.Empty(Host.Exceptions);
-		Assert.Equal(1.75f, c.r, 3);
-		Assert.Equal(0.015f * 1.75f, c.g, 3);
-		Assert.Equal(0.015f * 1.75f, c.b, 3);
-	}
-
+	// 20 light tint: level1's grid has its root at (-10,0,-10), cells of 20; the cell at z 10 is red.
 	[Theory]
 	[InlineData(-10, 0, 0, 0.901f)]			// halfway between the white and the red cell
 	[InlineData(-100, -50, -100, 1.75f)]	// outside the grid: the nearest edge cell (white)
@@ -142,6 +128,7 @@ public class ToolTests
 	{
 		Scenes.Start("deathmatch");
 		Assert.Equal(green, BodyMaterial(SpawnRemote(new Vector3(x, y, z))).color.g, 2);
+		Assert.Empty(Host.Exceptions);
 	}
 
 	// After level1's grid is cached, a level without data is white.
@@ -158,9 +145,12 @@ public class ToolTests
 			Host.LoadScene("level2");
 			GameObject g = new GameObject("Lamp");
 			g.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+			g.SetActive(false);
 			g.AddComponent<LightBulbs>().affectedObjects = new[] { g };
+			g.SetActive(true);
 			Host.Step();
 			Assert.Equal(1f, g.GetComponent<Renderer>().sharedMaterial.color.g, 2);
+			Assert.Empty(Host.Exceptions);
 		}
 		finally { Host.ResourcesFolder = shipped; }
 	}
@@ -206,22 +196,24 @@ public class ToolTests
 		return null;
 	}
 
-	[Theory]
-	[InlineData(AdNetAds.AdPositions.BOTTOM, 490)]
-	[InlineData(AdNetAds.AdPositions.TOP, 25)]
-	[InlineData(AdNetAds.AdPositions.CENTER, 257)]
-	public void AdBannerIsFetchedDrawnScrolledAndClicked(AdNetAds.AdPositions position, float top)
+	[Fact]
+	public void AdBannerIsFetchedDrawnScrolledAndClicked()
 	{
 		AdServiceStandIn service = new AdServiceStandIn();
 		string url = service.Start();
 		try
 		{
 			AdNetAds ad = StartCustomizeWithAd(url);
-			ad.adPosition = position;
 			GuiDraw banner = WaitForAd();
 			Assert.NotNull(banner);
-			Assert.Equal(new Rect(230, top, 820, 205), banner.Rect);
+			Assert.Equal(new Rect(230, 490, 820, 205), banner.Rect);
 			Assert.Equal(0.75f, banner.TexCoords.y, 3);
+			ad.adPosition = AdNetAds.AdPositions.TOP;
+			Host.Step();
+			Assert.Equal(25f, Host.Drawn.First(x => x.Texture == banner.Texture).Rect.y);
+			ad.adPosition = AdNetAds.AdPositions.CENTER;
+			Host.Step();
+			Assert.Equal(257f, Host.Drawn.First(x => x.Texture == banner.Texture).Rect.y);
 			Host.Run(5f);
 			Assert.Equal(0.5f, Host.Drawn.First(x => x.Texture == banner.Texture).TexCoords.y, 2);
 			Host.Click("");
