@@ -29,7 +29,6 @@ namespace UnityEngine
 		public static string dataPath { get { return persistentDataPath; } }
 		public static string loadedLevelName { get; internal set; } = "";
 		public static int loadedLevel { get; internal set; } = -1;
-		public static bool isPlaying { get { return true; } }
 
 		public static void LoadLevel(string name) { Host.pendingLevel = name; }
 		public static void OpenURL(string url) { Host.OpenedUrls.Add(url); }
@@ -87,17 +86,13 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] data;
-		public TextAsset() : this("") {}
-		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { data = bytes; }
 		public string text { get { return Encoding.UTF8.GetString(data); } }
-		public byte[] bytes { get { return (byte[])data.Clone(); } }
 		public override string ToString() { return text; }
 	}
 
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);

@@ -12,7 +12,6 @@ namespace UnityEngine {
 		public TextAnchor alignment;
 		public string name = "";
 		public GUIStyle() {}
-		public GUIStyle(GUIStyle other) { fontSize = other.fontSize; alignment = other.alignment; name = other.name; }
 		public static GUIStyle none => new GUIStyle();
 	}
 
@@ -22,7 +21,6 @@ namespace UnityEngine {
 		public GUIStyle box = new GUIStyle { name = "box", alignment = TextAnchor.UpperCenter };
 		public GUIStyle textField = new GUIStyle { name = "textfield" };
 		public GUIStyle textArea = new GUIStyle { name = "textarea" };
-		public GUIStyle toggle = new GUIStyle { name = "toggle" };
 		public GUIStyle[] customStyles = NewStyles(8);
 		static GUIStyle[] NewStyles(int n) {
 			GUIStyle[] s = new GUIStyle[n];
@@ -34,11 +32,6 @@ namespace UnityEngine {
 	public class GUIContent {
 		public string text = "";
 		public Texture image;
-		public GUIContent() {}
-		public GUIContent(string text) { this.text = text; }
-		public GUIContent(Texture image) { this.image = image; }
-		public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
-		public static GUIContent none => new GUIContent();
 	}
 
 	public class Event {
@@ -55,7 +48,6 @@ namespace UnityEngine {
 				return e;
 			}
 		}
-		public void Use() { type = EventType.Used; }
 	}
 
 	public static class GUI {
@@ -73,19 +65,13 @@ namespace UnityEngine {
 		public static bool Button(Rect r, Texture image) => Host.GuiButton(r, Name(image), image);
 		public static bool Button(Rect r, Texture image, GUIStyle style) => Host.GuiButton(r, Name(image), image);
 		public static bool Button(Rect r, GUIContent content) => Host.GuiButton(r, Text(content), content?.image);
-		public static bool Button(Rect r, GUIContent content, GUIStyle style) => Host.GuiButton(r, Text(content), content?.image);
 
 		public static void Label(Rect r, string text) => Host.GuiDrawn("Label", r, text, null);
 		public static void Label(Rect r, string text, GUIStyle style) => Host.GuiDrawn("Label", r, text, null);
 		public static void Label(Rect r, Texture image) => Host.GuiDrawn("Label", r, Name(image), image);
-		public static void Label(Rect r, Texture image, GUIStyle style) => Host.GuiDrawn("Label", r, Name(image), image);
-		public static void Label(Rect r, GUIContent content) => Host.GuiDrawn("Label", r, Text(content), content?.image);
-		public static void Label(Rect r, GUIContent content, GUIStyle style) => Host.GuiDrawn("Label", r, Text(content), content?.image);
 
 		public static void Box(Rect r, string text) => Host.GuiDrawn("Box", r, text, null);
 		public static void Box(Rect r, string text, GUIStyle style) => Host.GuiDrawn("Box", r, text, null);
-		public static void Box(Rect r, GUIContent content) => Host.GuiDrawn("Box", r, Text(content), content?.image);
-		public static void Box(Rect r, GUIContent content, GUIStyle style) => Host.GuiDrawn("Box", r, Text(content), content?.image);
 
 		public static void DrawTexture(Rect r, Texture image) => Host.GuiDrawn("Texture", r, Name(image), image);
 		public static void DrawTextureWithTexCoords(Rect r, Texture image, Rect texCoords) => Host.GuiDrawn("Texture", r, Name(image), image).TexCoords = texCoords;
@@ -95,7 +81,6 @@ namespace UnityEngine {
 		public static string TextField(Rect r, string text) => Host.GuiTextField(r, text);
 		public static string TextArea(Rect r, string text) { Host.GuiDrawn("TextArea", r, text, null); return text; }
 
-		public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect viewRect) => Host.GuiBeginScroll(position, scroll, viewRect);
 		public static Vector2 BeginScrollView(Rect position, Vector2 scroll, Rect viewRect, GUIStyle horizontal, GUIStyle vertical) => Host.GuiBeginScroll(position, scroll, viewRect);
 		public static void EndScrollView() => Host.GuiEndScroll();
 

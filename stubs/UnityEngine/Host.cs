@@ -25,10 +25,10 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
 		internal static string pendingLevel;
 
-		public static void Reset(string persistentDataPath = null, bool destroyDontDestroyOnLoad = false)
+		public static void Reset(string persistentDataPath = null)
 		{
 			foreach (GameObject go in gameObjects.ToArray())
-				if (go.transform.parentValue == null && (destroyDontDestroyOnLoad || !go.dontDestroy || go.isAsset)) go.DestroyNow();
+				if (go.transform.parentValue == null && (!go.dontDestroy || go.isAsset)) go.DestroyNow();
 			pendingDestroys.Clear();
 			coroutines.RemoveAll(c => c.done || Object.IsNull(c.owner));
 			Physics.overlaps.Clear();

@@ -83,8 +83,6 @@ namespace UnityEngine {
 			GUI.enabled = true;
 			GUI.depth = 0;
 			GUI.matrix = Matrix4x4.identity;
-			AudioSource.PlayedAtPoint.Clear();
-			Debug.Logged.Clear();
 		}
 
 		// Screen rect of a control: inside scroll views, then through GUI.matrix (scale and translation).

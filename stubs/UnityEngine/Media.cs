@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Animator, AudioSource, AudioClip, NavMeshAgent, NavMeshPathStatus, Debug and WWW.
-// Animator keeps its parameters; audio counts plays against scaled time; the agent walks straight to its
+// Animator keeps its parameters; audio times its plays against scaled time; the agent walks straight to its
 // destination; WWW makes a real HTTP GET.
 using System;
 using System.Collections.Generic;
@@ -17,35 +17,22 @@ namespace UnityEngine {
 
 		public void SetFloat(string name, float v) => SetFloat(StringToHash(name), v);
 		public void SetFloat(int id, float v) { floats[id] = v; }
-		public float GetFloat(string name) => GetFloat(StringToHash(name));
 		public float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0f;
-		public void SetBool(string name, bool v) => SetBool(StringToHash(name), v);
 		public void SetBool(int id, bool v) { bools[id] = v; }
-		public bool GetBool(string name) => GetBool(StringToHash(name));
 		public bool GetBool(int id) => bools.TryGetValue(id, out bool v) && v;
-		public void SetInteger(string name, int v) => SetInteger(StringToHash(name), v);
 		public void SetInteger(int id, int v) { ints[id] = v; }
-		public int GetInteger(string name) => GetInteger(StringToHash(name));
-		public int GetInteger(int id) => ints.TryGetValue(id, out int v) ? v : 0;
-		// No state machine consumes triggers here: a set trigger reads true through GetBool until reset.
-		public void SetTrigger(string name) => SetBool(name, true);
+		// No state machine consumes triggers here: a set trigger reads true through GetBool.
 		public void SetTrigger(int id) => SetBool(id, true);
-		public void ResetTrigger(string name) => SetBool(name, false);
-		public void ResetTrigger(int id) => SetBool(id, false);
 	}
 
 	public class AudioClip : Object {
 		public float length = 1f;
-		public AudioClip() {}
 		public AudioClip(string name, float length = 1f) { this.name = name; this.length = length; }
 	}
 
 	public class AudioSource : Behaviour {
-		public static readonly List<AudioClip> PlayedAtPoint = new List<AudioClip>();
 		public AudioClip clip;
-		public float volume = 1f;
 		public bool loop;
-		public int playCount;
 		bool playing, paused;
 		float startTime, remaining;
 
@@ -53,7 +40,6 @@ namespace UnityEngine {
 
 		public void Play() => PlayDelayed(0f);
 		public void PlayDelayed(float delay) {
-			playCount++;
 			playing = true;
 			paused = false;
 			startTime = Time.time;
@@ -64,9 +50,7 @@ namespace UnityEngine {
 			remaining = Math.Max(0f, startTime + remaining - Time.time);
 			paused = true;
 		}
-		public void Stop() { playing = false; paused = false; }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => PlayClipAtPoint(clip, position, 1f);
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { PlayedAtPoint.Add(clip); }
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) {}
 	}
 
 	public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
@@ -79,8 +63,6 @@ namespace UnityEngine {
 		Vector3 target;
 		bool hasTarget;
 
-		public Vector3 destination { get => hasTarget ? target : transform.position; set => SetDestination(value); }
-		public float remainingDistance => hasTarget ? Vector3.Distance(transform.position, target) : 0f;
 		public bool SetDestination(Vector3 p) { target = p; hasTarget = true; return true; }
 		public void Stop() { isStopped = true; }
 		public void Resume() { isStopped = false; }
@@ -95,21 +77,13 @@ namespace UnityEngine {
 	}
 
 	public static class Debug {
-		public static readonly List<string> Logged = new List<string>();
 		static void Write(string prefix, object message) {
 			string s = prefix + (message == null ? "Null" : message.ToString());
-			Logged.Add(s);
 			System.Console.Out.WriteLine(s);
 		}
 		public static void Log(object message) => Write("", message);
-		public static void Log(object message, Object context) => Write("", message);
 		public static void LogError(object message) => Write("Error: ", message);
-		public static void DrawLine(Vector3 start, Vector3 end) {}
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) {}
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) {}
-		public static void DrawRay(Vector3 start, Vector3 dir) {}
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) {}
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) {}
 	}
 
 	// A coroutine that yields a WWW waits until the download has finished.

@@ -18,7 +18,6 @@ namespace UnityEngine {
 	public class Texture : Object {
 		protected int w, h;
 		public virtual int width { get => w; set => w = value; }
-		public virtual int height { get => h; set => h = value; }
 		public TextureWrapMode wrapMode;
 	}
 
@@ -183,19 +182,13 @@ namespace UnityEngine {
 		}
 	}
 
-	public class Light : Behaviour {
-		public Color color = Color.white;
-		public float range = 10f;
-	}
+	public class Light : Behaviour {}
 
 	public class TextMesh : Component {
 		public string text = "";
-		public Color color = Color.white;
 	}
 
-	public class LODGroup : Component {
-		public bool enabled = true;
-	}
+	public class LODGroup : Component {}
 
 	public class ParticleSystem : Component {
 		public float startDelay;
