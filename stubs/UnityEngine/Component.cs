@@ -13,16 +13,13 @@ namespace UnityEngine
 		public GameObject gameObject { get { return gameObjectValue; } }
 		public Transform transform { get { return gameObjectValue?.transform; } }
 		public override string name { get { return gameObjectValue?.name; } set { if (gameObjectValue != null) gameObjectValue.name = value; } }
-		public string tag { get { return gameObjectValue.tag; } set { gameObjectValue.tag = value; } }
 		public bool CompareTag(string tag) { return gameObjectValue.tag == tag; }
 
 		public T GetComponent<T>() { return gameObjectValue.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return gameObjectValue.GetComponent(type); }
 		public T[] GetComponents<T>() { return gameObjectValue.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return gameObjectValue.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return gameObjectValue.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>() { return gameObjectValue.GetComponentsInParent<T>(); }
 
 		internal virtual void EngineUpdate(float deltaTime) {}
 		internal virtual void OnAfterClone() {}
@@ -97,10 +94,6 @@ namespace UnityEngine
 			co.Step(false);
 			return co;
 		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(this, routine); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction {}

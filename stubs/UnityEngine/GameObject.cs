@@ -17,7 +17,6 @@ namespace UnityEngine
 		internal bool dontDestroy;
 		Transform trans;
 
-		public GameObject() : this("New Game Object") {}
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -32,7 +31,6 @@ namespace UnityEngine
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
 		public Transform transform { get { return trans; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy
 		{
@@ -43,7 +41,6 @@ namespace UnityEngine
 				return p == null ? !isAsset : p.gameObject.activeInHierarchy;
 			}
 		}
-		public bool CompareTag(string tag) { return this.tag == tag; }
 
 		public void SetActive(bool value)
 		{
@@ -70,8 +67,6 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
-			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			Component c = CreateComponent(type);
 			if (c is MonoBehaviour mb && activeInHierarchy) mb.Activate();
 			return c;
@@ -107,12 +102,6 @@ namespace UnityEngine
 		{
 			for (Transform t = trans; t != null; t = t.parentValue) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
 			return default(T);
-		}
-		public T[] GetComponentsInParent<T>()
-		{
-			var list = new List<T>();
-			for (Transform t = trans; t != null; t = t.parentValue) list.AddRange(t.gameObject.components.OfType<T>());
-			return list.ToArray();
 		}
 
 		// ---- find / create ----

@@ -77,14 +77,10 @@ namespace UnityEngine
 		}
 
 		// ---- instantiate ----
-		public static Object Instantiate(Object original) { return Clone(original, null, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, null, null, parent); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, position, rotation, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, null, null, parent); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, position, rotation); }
 
-		static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent)
+		static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -99,17 +95,8 @@ namespace UnityEngine
 			foreach (var p in pairs) p.Value.OnAfterClone();
 
 			Transform rt = root.transform;
-			if (parent != null)
-			{
-				rt.SetParent(parent, false);
-				if (position.HasValue) rt.position = position.Value;
-				if (rotation.HasValue) rt.rotation = rotation.Value;
-			}
-			else
-			{
-				rt.position = position ?? src.transform.position;
-				rt.rotation = rotation ?? src.transform.rotation;
-			}
+			rt.position = position ?? src.transform.position;
+			rt.rotation = rotation ?? src.transform.rotation;
 			root.RefreshActive();
 			return original is GameObject ? root : (Object)map[original];
 		}
@@ -178,21 +165,6 @@ namespace UnityEngine
 					else foreach (object e in (IList)v) ((IList)n).Add(Copy(e));
 					return n;
 				}
-				if (t.IsValueType)
-				{
-					if (t.Namespace == "UnityEngine" || t.Namespace != null && t.Namespace.StartsWith("System")) return v;
-					object boxed = Activator.CreateInstance(t);
-					CopyFields(v, boxed);
-					return boxed;
-				}
-				// Serializable project classes are deep-copied as the engine does; others are shared.
-				if (t.IsDefined(typeof(SerializableAttribute), false) && (t.Namespace == null || !t.Namespace.StartsWith("System")) && t.GetConstructor(Type.EmptyTypes) != null)
-				{
-					object n = Activator.CreateInstance(t);
-					map[v] = n;
-					CopyFields(v, n);
-					return n;
-				}
 				return v;
 			}
 		}
@@ -200,13 +172,4 @@ namespace UnityEngine
 
 	// Attributes the scripts carry (inspector hints; no behaviour).
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute {}
-	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute {}
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public class RequireComponent : Attribute
-	{
-		public Type m_Type0;
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-	}
-	[AttributeUsage(AttributeTargets.Class)]
-	public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) {} }
 }

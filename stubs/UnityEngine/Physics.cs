@@ -14,7 +14,6 @@ namespace UnityEngine
 	{
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
-		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
@@ -47,18 +46,12 @@ namespace UnityEngine
 		public CollisionDetectionMode collisionDetectionMode { get; set; }
 		public RigidbodyInterpolation interpolation { get; set; }
 
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += Change(force, mode); }
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { angularVelocity += Change(torque, mode); }
-		Vector3 Change(Vector3 f, ForceMode mode)
+		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += Change(force); }
+		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { angularVelocity += Change(torque); }
+		Vector3 Change(Vector3 f)
 		{
 			if (isKinematic) return Vector3.zero;
-			switch (mode)
-			{
-				case ForceMode.Impulse: return f / mass;
-				case ForceMode.VelocityChange: return f;
-				case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
-				default: return f / mass * Time.fixedDeltaTime;
-			}
+			return f / mass;
 		}
 	}
 
@@ -74,7 +67,6 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~4;
-		public const int IgnoreRaycastLayer = 4;
 		internal static readonly HashSet<(int, int)> overlaps = new HashSet<(int, int)>();
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
@@ -87,10 +79,7 @@ namespace UnityEngine
 			hitInfo = hits.Count > 0 ? hits[0] : default(RaycastHit);
 			return hits.Count > 0;
 		}
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Raycast(ray.origin, ray.direction, maxDistance, layerMask); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask); }
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Cast(ray.origin, ray.direction, maxDistance, layerMask).ToArray(); }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Cast(origin, direction, maxDistance, layerMask).ToArray(); }
 
 		static IEnumerable<Collider> LiveColliders()
 		{
