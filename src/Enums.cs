@@ -94,8 +94,7 @@ public enum BarrierSoundFX
 
 public enum RepairState
 {
-	Idle,
-	Repairing
+	Idle
 }
 
 public enum InputEvent

@@ -27,7 +27,6 @@ public static class PhotonHost
 {
 	public static int Ping = 50;
 	public static readonly List<SentRpc> Sent = new List<SentRpc>();
-	public static readonly List<int> Destroyed = new List<int>();
 	public static int RoomsLeft;	// how often the room was left (PhotonNetwork.LeaveRoom or LeaveRoom here)
 
 	internal static PhotonPlayer local;
@@ -44,7 +43,6 @@ public static class PhotonHost
 	{
 		Ping = 50;
 		Sent.Clear();
-		Destroyed.Clear();
 		RoomsLeft = 0;
 		players.Clear();
 		local = new PhotonPlayer(-1, "", true);

@@ -1,14 +1,10 @@
 // Stand-in for Photon PUN classic's PhotonNetwork: the room state of this client, network instantiate/destroy.
 // The room itself is kept in PhotonHost.
-using System.Linq;
 using UnityEngine;
 
 public static class PhotonNetwork
 {
 	public static PhotonPlayer player { get { return PhotonHost.local; } }
-
-	public static PhotonPlayer[] playerList { get { return PhotonHost.players.Values.ToArray(); } }
-
 
 	public static PhotonPlayer masterClient { get { return inRoom ? PhotonPlayer.Find(PhotonHost.masterId) : null; } }
 
@@ -40,7 +36,6 @@ public static class PhotonNetwork
 		foreach (PhotonView view in targetGo.GetComponentsInChildren<PhotonView>(true))
 		{
 			PhotonView.live.Remove(view);
-			if (!PhotonHost.Destroyed.Contains(view.viewID)) PhotonHost.Destroyed.Add(view.viewID);
 		}
 		Object.Destroy(targetGo);
 	}

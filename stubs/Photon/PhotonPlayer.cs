@@ -12,8 +12,6 @@ public class PhotonPlayer
 		this.isLocal = isLocal;
 	}
 
-	public bool isMasterClient { get { return PhotonNetwork.inRoom && PhotonHost.masterId == ID; } }
-
 	public static PhotonPlayer Find(int ID)
 	{
 		PhotonPlayer player;

@@ -2,7 +2,7 @@
 using System;
 using System.Collections.Generic;
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllBufferedViaServer }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class RPC : Attribute {}
@@ -43,8 +43,6 @@ public class Room
 {
 	public string name;
 	public bool open = true;
-	public bool visible = true;
-
 
 	internal Room(string name) { this.name = name; }
 }

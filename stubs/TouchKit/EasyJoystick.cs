@@ -1,5 +1,5 @@
-// Stand-in for the touch kit's EasyJoystick and MovingJoystick: joystick events, raised by the host with
-// EasyJoystick.Move / Release.
+// Stand-in for the touch kit's EasyJoystick and MovingJoystick: joystick events; the host raises MoveStart and
+// Move with EasyJoystick.Move (nothing raises MoveEnd).
 using UnityEngine;
 
 public class MovingJoystick
@@ -24,11 +24,5 @@ public class EasyJoystick : MonoBehaviour
 		MovingJoystick move = new MovingJoystick { joystickName = joystickName, joystickAxis = axis };
 		if (On_JoystickMoveStart != null) On_JoystickMoveStart(move);
 		if (On_JoystickMove != null) On_JoystickMove(move);
-	}
-
-	// Host side: MoveEnd with a zero axis.
-	public static void Release(string joystickName)
-	{
-		if (On_JoystickMoveEnd != null) On_JoystickMoveEnd(new MovingJoystick { joystickName = joystickName, joystickAxis = Vector2.zero });
 	}
 }
