@@ -16,7 +16,7 @@ public class EasyJoystick : MonoBehaviour
 
 	public static event JoystickMoveStartHandler On_JoystickMoveStart;
 	public static event JoystickMoveHandler On_JoystickMove;
-	public static event JoystickMoveEndHandler On_JoystickMoveEnd;
+	public static event JoystickMoveEndHandler On_JoystickMoveEnd { add { } remove { } }
 
 	// Host side: MoveStart, then Move, with that axis.
 	public static void Move(string joystickName, Vector2 axis)

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
-	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
+	public enum EventType { KeyDown = 4, Repaint = 7 }
 
 	public class GUIStyle {
 		public int fontSize;

@@ -97,7 +97,6 @@ namespace UnityEngine
 		public static float smoothDeltaTime { get { return delta; } }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 
 		internal static void Advance(float frameTime)
 		{
@@ -112,7 +111,6 @@ namespace UnityEngine
 			delta = 0f;
 			timeScale = 1f;
 			frameCount = 0;
-			fixedDeltaTime = 0.02f;
 		}
 	}
 }

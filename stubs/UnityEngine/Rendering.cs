@@ -12,7 +12,7 @@ namespace UnityEngine.Rendering {
 namespace UnityEngine {
 	using UnityEngine.Rendering;
 
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 	public enum TextureWrapMode { Repeat, Clamp }
 
 	public class Texture : Object {
