@@ -108,6 +108,14 @@ public class PlayerTests
 		Assert.Equal(1.75f, Ctl.moveY, 3);
 		Assert.Equal(2f, Ctl.lookX, 3);
 		Assert.True(Ctl.reloadPress && Ctl.selectNextPress);
+		EasyJoystick.Move("Look", new Vector2(0.5f, 0));
+		Host.Step();
+		Assert.Equal(0.5f, Ctl.lookX, 3);
+		EasyJoystick.Release("MoveJoystick");
+		EasyJoystick.Release("Look");
+		Host.Step();
+		Assert.Equal(Vector2.zero, new Vector2(Ctl.moveX, Ctl.moveY));
+		Assert.Equal(Vector2.zero, new Vector2(Ctl.lookX, Ctl.lookY));
 		Host.Run(15f);
 		Assert.True(EasyButton.Down("PrimaryFireButton"));
 		Assert.True(Ctl.fireHold);

@@ -1,5 +1,5 @@
-// Stand-in for the touch kit's EasyJoystick and MovingJoystick: joystick events; the host raises MoveStart and
-// Move with EasyJoystick.Move (nothing raises MoveEnd).
+// Stand-in for the touch kit's EasyJoystick and MovingJoystick: joystick events, raised by the host with
+// EasyJoystick.Move / Release.
 using UnityEngine;
 
 public class MovingJoystick
@@ -16,7 +16,7 @@ public class EasyJoystick : MonoBehaviour
 
 	public static event JoystickMoveStartHandler On_JoystickMoveStart;
 	public static event JoystickMoveHandler On_JoystickMove;
-	public static event JoystickMoveEndHandler On_JoystickMoveEnd { add { } remove { } }
+	public static event JoystickMoveEndHandler On_JoystickMoveEnd;
 
 	// Host side: MoveStart, then Move, with that axis.
 	public static void Move(string joystickName, Vector2 axis)
@@ -24,5 +24,11 @@ public class EasyJoystick : MonoBehaviour
 		MovingJoystick move = new MovingJoystick { joystickName = joystickName, joystickAxis = axis };
 		if (On_JoystickMoveStart != null) On_JoystickMoveStart(move);
 		if (On_JoystickMove != null) On_JoystickMove(move);
+	}
+
+	// Host side: MoveEnd with a zero axis.
+	public static void Release(string joystickName)
+	{
+		if (On_JoystickMoveEnd != null) On_JoystickMoveEnd(new MovingJoystick { joystickName = joystickName, joystickAxis = Vector2.zero });
 	}
 }
