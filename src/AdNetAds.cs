@@ -45,9 +45,12 @@ public class AdNetAds : MonoBehaviour
 		if (!visible || !adLoaded)
 			return;
 
-		timer += Time.deltaTime;
-		float targetPos = (int)(timer / 4.00f) / 4.00f;
-		pos = Mathf.Lerp(pos, targetPos, Time.deltaTime * 8);
+		if (Event.current.type == EventType.Repaint)
+		{
+			timer += Time.deltaTime;
+			float targetPos = (int)(timer / 4.00f) / 4.00f;
+			pos = Mathf.Lerp(pos, targetPos, Time.deltaTime * 8);
+		}
 		
 		GUI.depth = 10;
 
@@ -141,6 +144,7 @@ public class AdNetAds : MonoBehaviour
 							tex.LoadImage(bytes);
 							tex.Apply();
 
+							Destroy(adTexture);
 							adTexture = tex;
 							tex = null;
 
@@ -176,6 +180,7 @@ public class AdNetAds : MonoBehaviour
 						tex.LoadImage(bytes);
 						tex.Apply();
 						
+						Destroy(adTexture);
 						adTexture = tex;
 						tex = null;
 						
@@ -195,6 +200,7 @@ public class AdNetAds : MonoBehaviour
 
 	void OnDestroy()
 	{
+		Destroy(adTexture);
 		adTexture = null;
 	}
 }

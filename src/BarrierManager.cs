@@ -66,11 +66,11 @@ public class BarrierManager : MonoBehaviour
 						}
 				}
 
-				if (Input.GetMouseButtonDown (Constants.JKeyRepair)) {
+				if (Input.GetKeyDown (KeyCode.JoystickButton0 + Constants.JKeyRepair)) {
 						On_ButtonDown ("RepairButton");
 				}
 
-				if (Input.GetMouseButtonUp (Constants.JKeyRepair)) {
+				if (Input.GetKeyUp (KeyCode.JoystickButton0 + Constants.JKeyRepair)) {
 						On_ButtonUp ("RepairButton");
 				}
 		}
@@ -121,9 +121,9 @@ public class BarrierManager : MonoBehaviour
 						int currentLength = barriers.Length - (barrierIndex + 1);
 						int targetLength = currentLength;
 						if (health > barrierHealth) {
-								targetLength = Mathf.FloorToInt (health / (100 / barriers.Length));
+								targetLength = Mathf.FloorToInt (health / (100f / barriers.Length));
 						} else if (health < barrierHealth) {
-								targetLength = Mathf.CeilToInt (health / (100 / barriers.Length));
+								targetLength = Mathf.CeilToInt (health / (100f / barriers.Length));
 						}
 						if (currentLength != targetLength) {
 								for (int i = 0, j = Mathf.Abs (currentLength - targetLength); i < j; i++) {
@@ -172,15 +172,21 @@ public class BarrierManager : MonoBehaviour
 		public void ResetBarrier ()
 		{
 				barrierHealth = 100.0f;
+				barrierIndex = -1;
+				isBreakable = true;
 				for (int i = 0; i < barriers.Length; i++) {
 						barriers [i].transform.position = barrierPositions [i];
 						barriers [i].transform.rotation = barrierRotations [i];
+						barriers [i].GetComponent<Rigidbody> ().isKinematic = true;
+						barriers [i].GetComponent<Rigidbody> ().useGravity = false;
 				}
 		}
 
 		public void DamageBarrier (float damage)
 		{
-				isRepairing = false;
+				if (isRepairing) {
+						ToggleRepair (false);
+				}
 
 				PlaySoundFX (BarrierSoundFX.Hit);
 

@@ -150,7 +150,7 @@ public class InputControl : MonoBehaviour
         sensitivity = PlayerPrefs.GetFloat("Sensitivity");
         joySupported = PlayerPrefs.GetInt("IsJoystickOn", 0) == 1 ? true : false;
 
-        // These numbers are passed to Input.GetMouseButton; missing keys read as 0.
+        // Gamepad button numbers, counted from KeyCode.JoystickButton0; missing keys read as 0.
         JoyFireButtonNo = PlayerPrefs.GetInt("JKeyFire");
         JoySwitchButtonNo = PlayerPrefs.GetInt("JKeySwitch");
         JoyRepairButtonNo = PlayerPrefs.GetInt("JKeyRepair");
@@ -183,12 +183,12 @@ public class InputControl : MonoBehaviour
             lookInput = Vector2.Lerp(lookInput, new Vector2(Mathf.Pow(_horizontal, 3), Mathf.Pow(_vertical, 3) /2) * sensitivity /2, Time.deltaTime * 40);
 
             // Fire counts only during a wave; the Down calls are true for just one frame.
-            fireHold = LevelManager.instance.levelState == LevelState.PlayingWave ? Input.GetMouseButton(JoyFireButtonNo) : false;
-            reloadPress = Input.GetMouseButtonDown(JoyReloadButtonNo);
-            selectNextPress = Input.GetMouseButtonDown(JoySwitchButtonNo);
+            fireHold = LevelManager.instance.levelState == LevelState.PlayingWave ? Input.GetKey(KeyCode.JoystickButton0 + JoyFireButtonNo) : false;
+            reloadPress = Input.GetKeyDown(KeyCode.JoystickButton0 + JoyReloadButtonNo);
+            selectNextPress = Input.GetKeyDown(KeyCode.JoystickButton0 + JoySwitchButtonNo);
 
 
-            if(Input.GetMouseButtonDown(JoyEscapeButtonNo))
+            if(Input.GetKeyDown(KeyCode.JoystickButton0 + JoyEscapeButtonNo))
             {
                 LevelManager.instance.ToggleGame();
             }

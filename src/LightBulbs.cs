@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class LightBulbs : MonoBehaviour {
@@ -69,8 +70,8 @@ public class LightBulbs : MonoBehaviour {
 
 				lights = new Color[ xi, yi, zi ];
 
-				cellSize = float.Parse ( jud [ 6 ] );
-				rootPos = new Vector3 ( float.Parse ( jud [ 0 ] ), float.Parse ( jud [ 1 ] ), float.Parse ( jud [ 2 ] ) );
+				cellSize = float.Parse ( jud [ 6 ], CultureInfo.InvariantCulture );
+				rootPos = new Vector3 ( float.Parse ( jud [ 0 ], CultureInfo.InvariantCulture ), float.Parse ( jud [ 1 ], CultureInfo.InvariantCulture ), float.Parse ( jud [ 2 ], CultureInfo.InvariantCulture ) );
 				string data = jud [ 7 ];
 				int dataIndex = 0;
 				for ( int x = 0; x < xi; x++ ) {

@@ -110,7 +110,7 @@ public class MapManager : MonoBehaviour, IGUI
                 foreach(var player in PlayerManager.me.playerData)
                 {
                     // The local player is skipped here and drawn on its own with the Player icon.
-                    if(player.Value.ID != PhotonNetwork.player.ID && player.Value.alive)
+                    if(player.Value.ID != PhotonNetwork.player.ID && player.Value.alive && player.Value.transform != null)
                     {
                         // In Deathmatch every other player counts as an enemy, even on the same
                         // team.

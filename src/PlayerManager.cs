@@ -212,7 +212,8 @@ public class PlayerManager : MonoBehaviour
 	{
 		foreach(KeyValuePair<int, PlayerData> p in playerData)
 		{
-			if(p.Value.transform == null)
+			// An entry made before its avatar spawned (no transform yet) keeps its synced data.
+			if(p.Value.transform == null && !ReferenceEquals(p.Value.transform, null))
 			{
 				removePlayerList.Add(p.Key);
 			}

@@ -145,7 +145,7 @@ public class ShopManager : MonoBehaviour, IGUI
 				
 				GUI.Box(currentlyEquippedBox, "CURRENTLY EQUIPPED");
 				GUI.skin.label.alignment = TextAnchor.MiddleRight;
-				GUI.Label(equippedWeaponLabel, shopTextures[shopEquippedIndex]);
+				GUI.Label(equippedWeaponLabel, shopTextures[shopWeapons[shopEquippedIndex].Texture]);
 				GUI.skin.label.alignment = TextAnchor.UpperRight;
 				GUI.Label(currentAmmoLabel, LevelManager.instance.playerWeapons.CurrentWeaponBehaviorComponent.bulletsLeft.ToString() + "/" +LevelManager.instance.playerWeapons.CurrentWeaponBehaviorComponent.ammo.ToString());
 				GUI.skin.label.alignment = TextAnchor.UpperLeft;

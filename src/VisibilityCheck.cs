@@ -40,8 +40,8 @@ public class VisibilityCheck : MonoBehaviour
                 {
                     // i is the pitch and j is the yaw; the vertical fov is used on both axes.
                     Quaternion rRot = Quaternion.Euler(i, j, 0);
-                    Ray ray = new Ray(camTransform.position, (rRot * camTransform.forward).normalized);
-                    RaycastHit[] info = Physics.RaycastAll(ray, distance);
+                    Ray ray = new Ray(camTransform.position, (camTransform.rotation * rRot * Vector3.forward).normalized);
+                    RaycastHit[] info = Physics.RaycastAll(ray, distance).OrderBy(h => h.distance).ToArray();
 
                     if (info.Length > 0)
                     {
@@ -80,8 +80,7 @@ public class VisibilityCheck : MonoBehaviour
                                 }
 
                                 p = ih.point;
-                                // RaycastAll does not sort its hits, so the "first" opaque hit is
-                                // in whatever order the engine returns them.
+                                // Hits are sorted nearest first, so this is the first opaque hit.
                                 if (!check) break;
                             }
                         }

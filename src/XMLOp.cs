@@ -35,10 +35,10 @@ public class XMLOp
     public static System.Object DeserializeFromXML<T>(string path)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(T));
-        StreamReader reader = new StreamReader(path);
+        System.Object x;
         // Unlike the string readers, this reads the file stream directly and sets no XmlResolver.
-        System.Object x = serializer.Deserialize(reader.BaseStream);
-        reader.Close();
+        using (StreamReader reader = new StreamReader(path))
+            x = serializer.Deserialize(reader.BaseStream);
 
         return x;
     }

@@ -66,6 +66,12 @@ public class NetworkTests
 		Assert.False(Host.Drew("GETTING INFO..."));
 		Assert.Equal(3, PlayerManager.GetKillCount(1));
 		Assert.Equal("Outfit4", ann.meshRenderers[0].material.name.Replace(" (Instance)", ""));
+		// Properties of a player whose avatar has not spawned yet wait for it.
+		PhotonHost.AddPlayer(3, "Carl");
+		PhotonHost.Deliver(1, 1, "SyncPlayerProperties", new ExitGames.Client.Photon.Hashtable { { PlayerParams.ID, 3 }, { PlayerParams.outfit, 5 } });
+		Host.Step();
+		NetworkSWAT carl = PhotonHost.Spawn("Player", 3, Vector3.one, Quaternion.identity).GetComponent<NetworkSWAT>();
+		Assert.Equal("Outfit5", carl.meshRenderers[0].material.name.Replace(" (Instance)", ""));
 		Assert.Empty(Host.Exceptions);
 	}
 

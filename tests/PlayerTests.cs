@@ -312,10 +312,13 @@ public class PlayerTests
 		Assert.Equal(on * 1.75f, Ctl.moveX, 2);
 		Assert.Equal(on * 1f, Ctl.lookX, 2);
 		Host.PressMouse(4);
-		Host.PressMouse(5);
+		Host.Step();
+		Assert.False(Ctl.reloadPress);	// a mouse button is no pad button
+		Host.PressKey(KeyCode.JoystickButton0 + 4);
+		Host.PressKey(KeyCode.JoystickButton0 + 5);
 		Host.Step();
 		Assert.Equal(on == 1, Ctl.reloadPress && Ctl.selectNextPress);
-		Host.PressMouse(6);
+		Host.PressKey(KeyCode.JoystickButton0 + 6);
 		Host.Step();
 		Assert.Equal(on == 1, L.isPaused);
 		Assert.Empty(Host.Exceptions);
@@ -348,21 +351,45 @@ public class PlayerTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// The pad's repair button needs the repair area; the skip button works only between waves, shown when that
-	// state arrives; kills count.
+	static int Fallen(BarrierManager barrier) { return barrier.barriers.Count(p => !p.GetComponent<Rigidbody>().isKinematic); }
+
+	// The pad's repair button needs the repair area, damage stops a repair, a reset barrier breaks again; the
+	// skip button works only between waves, shown when that state arrives; kills count.
 	[Fact]
 	public void PadRepairSkipAndZombieKills()
 	{
 		Start("survival", ("JKeyRepair", 3));
 		BarrierManager barrier = GameObject.Find("Barriers").GetComponentsInChildren<BarrierManager>()[0];
+		GameObject seven = new GameObject("Seven planks");
+		seven.AddComponent<AudioSource>();
+		BarrierManager sevenPlanks = seven.AddComponent<BarrierManager>();
+		sevenPlanks.hitClips = sevenPlanks.dropClips = barrier.dropClips;
+		sevenPlanks.barriers = Enumerable.Range(0, 7).Select(i => UnityEngine.Object.Instantiate(barrier.barriers[i % 4])).ToArray();
+		Host.Step();
+		sevenPlanks.DamageBarrier(15);		// 85 of 100 leaves 6 of 7 planks
+		Assert.Equal(1, Fallen(sevenPlanks));
+
+		KeyCode pad3 = KeyCode.JoystickButton0 + 3;
 		barrier.DamageBarrier(30);
-		Host.PressMouse(3);
+		Host.PressKey(pad3);
 		Host.Step(2);
 		Assert.Equal(70f, barrier.Health);
 		barrier.ToggleRepairArea(true);
-		Host.HoldMouse(3, true);
+		Host.HoldKey(pad3, true);
 		Host.Run(1f);
 		Assert.Equal(100f, barrier.Health);
+		Host.HoldKey(pad3, false);
+		Host.Step();
+		barrier.DamageBarrier(30);
+		Host.HoldKey(pad3, true);
+		Host.Step(2);
+		Assert.True(L.isRepairing && FPSPlayer.me.repairSoundOn);
+		barrier.DamageBarrier(10);
+		Assert.False(L.isRepairing || FPSPlayer.me.repairSoundOn);
+		barrier.ResetBarrier();
+		Assert.Equal(0, Fallen(barrier));
+		barrier.DamageBarrier(60);
+		Assert.Equal(2, Fallen(barrier));
 
 		Assert.False(EasyButton.Down("SkipButton"));
 		PhotonHost.AddPlayer(2, "Bob");

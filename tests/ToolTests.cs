@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -131,7 +132,8 @@ public class ToolTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// After level1's grid is cached, a level without data is white.
+	// After level1's grid is cached, a level without data is white; another level's decimals read the same
+	// where the decimal separator is a comma.
 	[Fact]
 	public void OtherLevelsLightDataIsReadAfresh()
 	{
@@ -140,19 +142,29 @@ public class ToolTests
 		string shipped = Host.ResourcesFolder, folder = TempDir();
 		Directory.CreateDirectory(Path.Combine(folder, "LightData"));
 		Host.ResourcesFolder = folder;
-		try
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		Material Lamp(Vector3 position)
 		{
-			Host.LoadScene("level2");
 			GameObject g = new GameObject("Lamp");
+			g.transform.position = position;
 			g.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 			g.SetActive(false);
 			g.AddComponent<LightBulbs>().affectedObjects = new[] { g };
 			g.SetActive(true);
 			Host.Step();
-			Assert.Equal(1f, g.GetComponent<Renderer>().sharedMaterial.color.g, 2);
+			return g.GetComponent<Renderer>().sharedMaterial;
+		}
+		try
+		{
+			Host.LoadScene("level2");
+			Assert.Equal(1f, Lamp(Vector3.zero).color.g, 2);
+			File.WriteAllText(Path.Combine(folder, "LightData", "level3.txt"), "-0.5,0,0,2,1,1,10.5,000000FFFFFF");
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			Host.LoadScene("level3");
+			Assert.Equal(1.75f, Lamp(new Vector3(10, 0, 0)).color.g, 2);	// on the white cell
 			Assert.Empty(Host.Exceptions);
 		}
-		finally { Host.ResourcesFolder = shipped; }
+		finally { Host.ResourcesFolder = shipped; CultureInfo.CurrentCulture = culture; }
 	}
 
 	// 21 slow motion
@@ -336,8 +348,8 @@ public class ToolTests
 		Scenes.Start(Scenes.Customize);
 		Host.Step();
 		GameObject glass = Cube("Glass", new Vector3(0, 0, 5), true, "Transparent/Diffuse");
+		GameObject hidden = Cube("Hidden", new Vector3(0, 0, 12));	// before the wall in RaycastAll's order
 		GameObject wall = Cube("Wall", new Vector3(0, 0, 10));
-		GameObject hidden = Cube("Hidden", new Vector3(0, 0, 12));
 		GameObject behind = Cube("Behind", new Vector3(0, 0, -10));
 		GameObject far = Cube("Far", new Vector3(0, 0, 60));
 		Cube("NoCollider", new Vector3(0, 0, 80), false);
@@ -352,6 +364,10 @@ public class ToolTests
 		Host.Step();
 		string ids = File.ReadAllText(Path.Combine(Application.dataPath, "ObjectsToDelete.txt"));
 		Assert.Equal(new[] { hidden, behind, far }.Select(g => g.GetInstanceID()).OrderBy(i => i), ids.Split(',').Select(int.Parse).OrderBy(i => i));
+		GameObject above = Cube("Above", new Vector3(10, 4, 0));
+		eye.transform.rotation = Quaternion.Euler(0, 90, 0);	// the grid turns with the camera: up is still up
+		Host.Step();
+		Assert.Null(above.GetComponent<Renderer>().sharedMaterial.mainTexture);
 		Assert.Empty(Host.Exceptions);
 	}
 

@@ -13,6 +13,7 @@ namespace UnityEngine
 		Delete = 127,
 		F2 = 283,
 		Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+		JoystickButton0 = 330,
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }

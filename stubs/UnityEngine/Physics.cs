@@ -76,6 +76,7 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			List<RaycastHit> hits = Cast(origin, direction, maxDistance, layerMask);
+			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			hitInfo = hits.Count > 0 ? hits[0] : default(RaycastHit);
 			return hits.Count > 0;
 		}
@@ -86,7 +87,8 @@ namespace UnityEngine
 			return Host.components.OfType<Collider>().Where(c => c.enabled && !c.destroyed && c.gameObject.activeInHierarchy).ToArray();
 		}
 
-		// Slab test against each collider's world box; hits nearest first. A ray starting inside a box does not hit it.
+		// Slab test against each collider's world box; hits in the colliders' order, unsorted as the engine's
+		// RaycastAll gives them (Raycast takes the nearest). A ray starting inside a box does not hit it.
 		static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
 		{
 			var hits = new List<RaycastHit>();
@@ -116,7 +118,6 @@ namespace UnityEngine
 				Vector3 normal = axis == 0 ? new Vector3(n, 0f, 0f) : axis == 1 ? new Vector3(0f, n, 0f) : new Vector3(0f, 0f, n);
 				hits.Add(new RaycastHit { point = origin + d * tmin, normal = normal, distance = tmin, collider = c });
 			}
-			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			return hits;
 		}
 
