@@ -187,7 +187,6 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) { Input.pending.Add((key, 2)); }
 		public static void HoldKey(KeyCode key, bool down) { Input.pending.Add((key, down ? 1 : 0)); }
 		public static void PressMouse(int button) { PressKey(KeyCode.Mouse0 + button); }
-		public static void HoldMouse(int button, bool down) { HoldKey(KeyCode.Mouse0 + button, down); }
 		public static void SetAxis(string name, float value) { Input.axes[name] = value; }
 		public static void SetButton(string name, bool down) { Input.pendingButtons.Add((name, down)); }
 		public static void SetTouches(params Touch[] touches) { Input.touchList = touches ?? new Touch[0]; }
