@@ -167,20 +167,20 @@ public class InputControl : MonoBehaviour
 
         if(joySupported)
         {
-            float vertical = Input.GetAxis("Joystick Move X");
-            float horizontal = Input.GetAxis("Joystick Move Y");
+            float moveAxisX = Input.GetAxis("Joystick Move X");
+            float moveAxisY = Input.GetAxis("Joystick Move Y");
  
             // Cubing keeps the sign and softens small tilts: 0.5 gives 0.125, times 1.75 is about
             // 0.22, while full tilt gives 1.75. Lerp clamps t, so below 40 fps this jumps straight
             // to the target.
-            moveInput = Vector2.Lerp(moveInput, new Vector2(Mathf.Pow(vertical, 3), Mathf.Pow(horizontal, 3)) * (1.75f), Time.deltaTime * 40);
+            moveInput = Vector2.Lerp(moveInput, new Vector2(Mathf.Pow(moveAxisX, 3), Mathf.Pow(moveAxisY, 3)) * (1.75f), Time.deltaTime * 40);
 
-            float _horizontal = Input.GetAxis("Joystick Look X");
-            float _vertical = Input.GetAxis("Joystick Look Y");
+            float lookAxisX = Input.GetAxis("Joystick Look X");
+            float lookAxisY = Input.GetAxis("Joystick Look Y");
 
             // X gets half the sensitivity and Y a quarter: full tilt with sensitivity 2 gives (1,
             // 0.5).
-            lookInput = Vector2.Lerp(lookInput, new Vector2(Mathf.Pow(_horizontal, 3), Mathf.Pow(_vertical, 3) /2) * sensitivity /2, Time.deltaTime * 40);
+            lookInput = Vector2.Lerp(lookInput, new Vector2(Mathf.Pow(lookAxisX, 3), Mathf.Pow(lookAxisY, 3) /2) * sensitivity /2, Time.deltaTime * 40);
 
             // Fire counts only during a wave; the Down calls are true for just one frame.
             fireHold = LevelManager.instance.levelState == LevelState.PlayingWave ? Input.GetKey(KeyCode.JoystickButton0 + JoyFireButtonNo) : false;
@@ -226,8 +226,7 @@ public class InputControl : MonoBehaviour
 	/// </summary>
 	float AccelerateInput(float input)
 	{
-		float output = 0.25f * input * ( Mathf.Abs(input) * 4 ) * Time.smoothDeltaTime * 60;
-		return output;
+		return 0.25f * input * ( Mathf.Abs(input) * 4 ) * Time.smoothDeltaTime * 60;
 	}
 
     public static bool IsInRect(Vector2 position, Rect rect)

@@ -62,17 +62,17 @@ public class LightBulbs : MonoBehaviour {
 			loadedFile = path;
 			if ( ta != null ) {
 				string entireText = ta.text;
-				string[] jud = entireText.Split ( new char[] { ',' } );
+				string[] values = entireText.Split ( new char[] { ',' } );
 				
-				xi = int.Parse ( jud [ 3 ] );
-				yi = int.Parse ( jud [ 4 ] );
-				zi = int.Parse ( jud [ 5 ] );
+				xi = int.Parse ( values [ 3 ] );
+				yi = int.Parse ( values [ 4 ] );
+				zi = int.Parse ( values [ 5 ] );
 
 				lights = new Color[ xi, yi, zi ];
 
-				cellSize = float.Parse ( jud [ 6 ], CultureInfo.InvariantCulture );
-				rootPos = new Vector3 ( float.Parse ( jud [ 0 ], CultureInfo.InvariantCulture ), float.Parse ( jud [ 1 ], CultureInfo.InvariantCulture ), float.Parse ( jud [ 2 ], CultureInfo.InvariantCulture ) );
-				string data = jud [ 7 ];
+				cellSize = float.Parse ( values [ 6 ], CultureInfo.InvariantCulture );
+				rootPos = new Vector3 ( float.Parse ( values [ 0 ], CultureInfo.InvariantCulture ), float.Parse ( values [ 1 ], CultureInfo.InvariantCulture ), float.Parse ( values [ 2 ], CultureInfo.InvariantCulture ) );
+				string data = values [ 7 ];
 				int dataIndex = 0;
 				for ( int x = 0; x < xi; x++ ) {
 					for ( int y = 0; y < yi; y++ ) {
@@ -123,7 +123,7 @@ public class LightBulbs : MonoBehaviour {
 			// Position in cell units relative to the grid root; e.g. root 0, cellSize 2, x 5 gives
 			// 2.5.
 			Vector3 p = ( pos + offset - rootPos ) / cellSize;
-			Vector3 new_p = new Vector3 ( Mathf.Clamp( p.x, 0f, (float) xi ), Mathf.Clamp( p.y, 0f, (float) yi ), Mathf.Clamp( p.z, 0f, (float) zi ) );
+			Vector3 new_p = new Vector3 ( Mathf.Clamp( p.x, 0f, xi ), Mathf.Clamp( p.y, 0f, yi ), Mathf.Clamp( p.z, 0f, zi ) );
 			index [ 0 ] = Mathf.Clamp( Mathf.FloorToInt( new_p.x ), 0, xi );
 			index [ 1 ] = Mathf.Clamp( Mathf.FloorToInt( new_p.y ), 0, yi );
 			index [ 2 ] = Mathf.Clamp( Mathf.FloorToInt( new_p.z ), 0, zi );

@@ -16,7 +16,6 @@ public class NetworkManager : Photon.MonoBehaviour {
 		communicator = GetComponent<PhotonView>();
 	}
 	void Start () {
-		int levelToBeLoaded = PlayerPrefs.GetInt ("LevelToBeLoaded");
 		if (PlayerPrefs.GetInt("GameMode") == (int)(GameMode.Survival)) {
 			barrierManagers = GameObject.Find ("Barriers").GetComponentsInChildren<BarrierManager> ();
 		}
@@ -43,7 +42,7 @@ public class NetworkManager : Photon.MonoBehaviour {
 	[RPC]		//This can also be executed by other players(non Master), BAD!
 	public void ScoreUpdate(float scoreAdd, int killAdd){
 		LevelManager.instance.ScoreUpdate (scoreAdd, killAdd);
-        if (killAdd > 0 && (int)LevelManager.instance.gameMode == (int)GameMode.Survival) {
+        if (killAdd > 0 && LevelManager.instance.gameMode == GameMode.Survival) {
             SurvivalManager.me.IncrementKilledZombies();
         }
 	}
@@ -189,9 +188,9 @@ public class NetworkManager : Photon.MonoBehaviour {
 			return;
 		}
 
-		PhotonPlayer newMMaster = PhotonPlayer.Find(newMaster);
-		if (newMMaster != null) {
-            GameLogManager.me.AddText((newMaster == PhotonNetwork.player.ID) ? "You are new Master Player" : "Master switched to faster one, " + newMMaster.name);
+		PhotonPlayer newMasterPlayer = PhotonPlayer.Find(newMaster);
+		if (newMasterPlayer != null) {
+            GameLogManager.me.AddText((newMaster == PhotonNetwork.player.ID) ? "You are new Master Player" : "Master switched to faster one, " + newMasterPlayer.name);
 		}
 	}
 

@@ -182,12 +182,12 @@ public class NetworkSWAT : Photon.MonoBehaviour
 			correctPlayerRot = (Quaternion)stream.ReceiveNext() * Quaternion.Euler(0f, -15f, 0f);
 			aimTo = (float)stream.ReceiveNext();
 			state = (int)stream.ReceiveNext();
-			float num = (float)stream.ReceiveNext();
-			float num2 = (float)stream.ReceiveNext();
-			direction = new Vector2(num, num2);
+			float moveX = (float)stream.ReceiveNext();
+			float moveY = (float)stream.ReceiveNext();
+			direction = new Vector2(moveX, moveY);
 			if (state == 1)
 			{
-				speed = Mathf.Clamp(Mathf.Sqrt(num * num + num2 * num2), 0.4f, 1.2f);
+				speed = Mathf.Clamp(Mathf.Sqrt(moveX * moveX + moveY * moveY), 0.4f, 1.2f);
 			}
 			else
 			{
@@ -213,8 +213,8 @@ public class NetworkSWAT : Photon.MonoBehaviour
 			health = (float)stream.ReceiveNext();
 			if (!isDead)
 			{
-				animator.SetFloat(SWATAnimStates.vx, num);
-				animator.SetFloat(SWATAnimStates.vy, num2);
+				animator.SetFloat(SWATAnimStates.vx, moveX);
+				animator.SetFloat(SWATAnimStates.vy, moveY);
 				animator.SetBool(SWATAnimStates.rifle_fire, fire);
 				animator.SetBool(SWATAnimStates.reload, reloading);
 				if (reaction)
@@ -238,7 +238,7 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		if (!photonView.isMine)
 		{
 			animator.SetBool(SWATAnimStates.death, isDead);
-			bool flag = animator.GetBool(SWATAnimStates.knife);
+			bool isKnife = animator.GetBool(SWATAnimStates.knife);
 			if (Vector3.Distance(base.transform.position, correctPlayerPos) > 5f)
 			{
 				base.transform.position = correctPlayerPos;
@@ -251,7 +251,7 @@ public class NetworkSWAT : Photon.MonoBehaviour
 			}
 			aim = Mathf.Lerp(aim, aimTo, Time.deltaTime * 4f);
 			animator.SetFloat(SWATAnimStates.aim, aim - 0.1f);
-			if (reloading || flag || Time.time < lastReaction + 2f || isDead)
+			if (reloading || isKnife || Time.time < lastReaction + 2f || isDead)
 			{
 				weapon.localRotation = Quaternion.identity;
 			}
@@ -259,12 +259,12 @@ public class NetworkSWAT : Photon.MonoBehaviour
 			{
 				weapon.LookAt(leftWeaponPos);
 			}
-			float num = Mathf.Clamp(correctPlayerRot.eulerAngles.y - t.eulerAngles.y, -20f, 20f);
-			if (Mathf.Abs(num) > 1f && direction.magnitude < 0.05f)
+			float turnAngle = Mathf.Clamp(correctPlayerRot.eulerAngles.y - t.eulerAngles.y, -20f, 20f);
+			if (Mathf.Abs(turnAngle) > 1f && direction.magnitude < 0.05f)
 			{
-				animator.SetFloat(SWATAnimStates.vx, Mathf.SmoothStep(animator.GetFloat(SWATAnimStates.vx), Mathf.Clamp(num / 5f, -1f, 1f), Time.deltaTime * 4f));
+				animator.SetFloat(SWATAnimStates.vx, Mathf.SmoothStep(animator.GetFloat(SWATAnimStates.vx), Mathf.Clamp(turnAngle / 5f, -1f, 1f), Time.deltaTime * 4f));
 				animator.SetInteger(SWATAnimStates.state, 1);
-				animator.speed = Mathf.Abs(num) / 20f;
+				animator.speed = Mathf.Abs(turnAngle) / 20f;
 			}
 			else
 			{
@@ -275,28 +275,28 @@ public class NetworkSWAT : Photon.MonoBehaviour
 			{
 				vCam = Camera.main;
 			}
-			Transform transform = vCam.transform;
-			Vector3 position = transform.position;
-			float magnitude = (pName.position - transform.position).magnitude;
-			Vector3 vector = transform.position - pName.position;
-			vector.x = (vector.z = 0f);
-			pName.LookAt(transform.position - vector);
-			pName.rotation = transform.rotation;
-			float b = 1f;
-			if (Physics.Raycast(position, t.position + Vector3.up * 2.75f - position, (t.position + Vector3.up * 2.75f - position).magnitude, 1024))
+			Transform camTransform = vCam.transform;
+			Vector3 camPosition = camTransform.position;
+			float camDistance = (pName.position - camTransform.position).magnitude;
+			Vector3 heightOffset = camTransform.position - pName.position;
+			heightOffset.x = (heightOffset.z = 0f);
+			pName.LookAt(camTransform.position - heightOffset);
+			pName.rotation = camTransform.rotation;
+			float visible = 1f;
+			if (Physics.Raycast(camPosition, t.position + Vector3.up * 2.75f - camPosition, (t.position + Vector3.up * 2.75f - camPosition).magnitude, 1024))
 			{
-				b = 0f;
+				visible = 0f;
 			}
-			bool flag2 = false;
+			bool isEnemy = false;
 			if (PlayerManager.GetMySelf != null)
 			{
-				flag2 = PlayerManager.GetMySelf.team != PlayerManager.GetTeam(photonView.ownerId) || (PlayerManager.GetMySelf.team == PlayerManager.GetTeam(photonView.ownerId) && LevelManager.instance.gameMode == GameMode.Deathmatch);
+				isEnemy = PlayerManager.GetMySelf.team != PlayerManager.GetTeam(photonView.ownerId) || (PlayerManager.GetMySelf.team == PlayerManager.GetTeam(photonView.ownerId) && LevelManager.instance.gameMode == GameMode.Deathmatch);
 			}
-			pNameMaterial.color = ((!flag2) ? new Color(0f, 0.9f, 0f, 0.7f) : new Color(1f, 0f, 0f, 0.7f));
-			pName.localScale = Vector3.Lerp(pName.localScale, Vector3.one * (b * Mathf.Clamp(magnitude / 12f, 0.5f, 1.5f)), Time.deltaTime * 16f);
-			if (fire && !flag && !isDead)
+			pNameMaterial.color = ((!isEnemy) ? new Color(0f, 0.9f, 0f, 0.7f) : new Color(1f, 0f, 0f, 0.7f));
+			pName.localScale = Vector3.Lerp(pName.localScale, Vector3.one * (visible * Mathf.Clamp(camDistance / 12f, 0.5f, 1.5f)), Time.deltaTime * 16f);
+			if (fire && !isKnife && !isDead)
 			{
-				flash.localRotation = Quaternion.Euler(0f, 0f, (float)((int)((Time.time * 360f * Time.deltaTime * 77f / 17f)) * 17 % 360));
+				flash.localRotation = Quaternion.Euler(0f, 0f, (int)(Time.time * 360f * Time.deltaTime * 77f / 17f) * 17 % 360);
 				flash.localScale = Vector3.one * Random.Range(0.3f, 2f);
 				flash.GetComponent<Renderer>().enabled = Random.Range(1, 10) > 5;
 			}
@@ -350,7 +350,7 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		}
 		else
 		{
-			photonView.RPC("Reaction", photonView.owner, (object[])null);
+			photonView.RPC("Reaction", photonView.owner, null);
 		}
 	}
 
@@ -434,15 +434,15 @@ public class NetworkSWAT : Photon.MonoBehaviour
 		if (Time.time > lastBlood + nextBlood)
 		{
 			lastBlood = Time.time;
-			GameObject gameObject = (GameObject)Object.Instantiate(blood, point, Quaternion.identity);
-			Object.Destroy(gameObject, 2f);
+			GameObject bloodObject = Object.Instantiate(blood, point, Quaternion.identity);
+			Object.Destroy(bloodObject, 2f);
 			if (isLocal && isHeadshot && Time.time > nextSlowMotion)
 			{
-				nextSlowMotion = Time.time + (float)Random.Range(15, 22);
-				gameObject.GetComponent<ParticleSystem>().startDelay = Vector3.Distance(Camera.main.transform.position, point) / 2f;
-				GameObject obj = Object.Instantiate((GameObject)Resources.Load("SlowMotionCamera"));
-				obj.transform.position = point + normal * 1.25f;
-				obj.transform.forward = -normal;
+				nextSlowMotion = Time.time + Random.Range(15, 22);
+				bloodObject.GetComponent<ParticleSystem>().startDelay = Vector3.Distance(Camera.main.transform.position, point) / 2f;
+				GameObject slowMotionCamera = Object.Instantiate((GameObject)Resources.Load("SlowMotionCamera"));
+				slowMotionCamera.transform.position = point + normal * 1.25f;
+				slowMotionCamera.transform.forward = -normal;
 			}
 		}
 	}
@@ -459,12 +459,12 @@ public class NetworkSWAT : Photon.MonoBehaviour
 			}
 			else
 			{
-				CreateRagdoll component = (Object.Instantiate(deathPrefab, base.transform.position, base.transform.rotation) as GameObject).GetComponent<CreateRagdoll>();
-				component.targetCharacter = t;
-				component.hitDirection = direction;
-				component.hitLimb = limb;
-				component.force = force;
-				component.Instantiate(outfit, flag);
+				CreateRagdoll ragdoll = Object.Instantiate(deathPrefab, base.transform.position, base.transform.rotation).GetComponent<CreateRagdoll>();
+				ragdoll.targetCharacter = t;
+				ragdoll.hitDirection = direction;
+				ragdoll.hitLimb = limb;
+				ragdoll.force = force;
+				ragdoll.Instantiate(outfit, flag);
 				ToggleBody(false, correctPlayerPos);
 			}
 		}
@@ -493,10 +493,10 @@ public class NetworkSWAT : Photon.MonoBehaviour
 				meshRenderers[i].material = outfits[outfit];
 			}
 		}
-		LightBulbs componentInChildren = GetComponentInChildren<LightBulbs>();
-		if (componentInChildren != null)
+		LightBulbs lightBulbs = GetComponentInChildren<LightBulbs>();
+		if (lightBulbs != null)
 		{
-			componentInChildren.GetAffectedMaterials();
+			lightBulbs.GetAffectedMaterials();
 		}
 	}
 

@@ -230,13 +230,13 @@ public class PlayerManager : MonoBehaviour
 		}
 	}
 
-	public static void AddPlayer(int playerID, Transform trnsfrm, NetworkSWAT networkSWAT, string nick)
+	public static void AddPlayer(int playerID, Transform playerTransform, NetworkSWAT networkSWAT, string nick)
 	{
 		if(!me.playerData.ContainsKey(playerID))
 		{	
 			PlayerData player = new PlayerData();
 			player.ID = playerID;
-			player.transform = trnsfrm;
+			player.transform = playerTransform;
 			player.networkSWAT = networkSWAT;
 			player.name = nick;
 			
@@ -246,7 +246,7 @@ public class PlayerManager : MonoBehaviour
 		{
 			PlayerData player = me.playerData[playerID];
 			player.ID = playerID;
-			player.transform = trnsfrm;
+			player.transform = playerTransform;
 			player.networkSWAT = networkSWAT;
 			player.name = nick;
 		}

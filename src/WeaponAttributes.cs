@@ -329,41 +329,41 @@ public class WeaponAttributes
     /// </summary>
     public static WeaponAttributes Merge()
     {
-        string mergeContJSON = Resources.Load<TextAsset>("weapons").text;
-        string persistContJSON = FileTools.Read(Path.Combine(Application.persistentDataPath, "weapons.xml"));
+        string shippedContents = Resources.Load<TextAsset>("weapons").text;
+        string storedContents = FileTools.Read(Path.Combine(Application.persistentDataPath, "weapons.xml"));
 
         // These nested Load calls use merge=true, so they do not recurse back into Merge.
-        WeaponAttributes qwa = WeaponAttributes.Load(true, mergeContJSON);
-        WeaponAttributes wa = WeaponAttributes.Load(true, persistContJSON);
+        WeaponAttributes shipped = WeaponAttributes.Load(true, shippedContents);
+        WeaponAttributes stored = WeaponAttributes.Load(true, storedContents);
 
-        for (int i = 0; i < qwa.PrimaryWeapons.Count; i++)
+        for (int i = 0; i < shipped.PrimaryWeapons.Count; i++)
         {
-            if (wa.PrimaryWeapons.Count > i)
+            if (stored.PrimaryWeapons.Count > i)
             {
-                qwa.PrimaryWeapons[i].IsOwned = wa.PrimaryWeapons[i].IsOwned;
+                shipped.PrimaryWeapons[i].IsOwned = stored.PrimaryWeapons[i].IsOwned;
 
-                qwa.PrimaryWeapons[i].DamageUpgradeInfo.DamageLevel = wa.PrimaryWeapons[i].DamageUpgradeInfo.DamageLevel;
-                qwa.PrimaryWeapons[i].ClipSizeUpgradeInfo.ClipSizeLevel = wa.PrimaryWeapons[i].ClipSizeUpgradeInfo.ClipSizeLevel;
-                qwa.PrimaryWeapons[i].RangeUpgradeInfo.RangeLevel = wa.PrimaryWeapons[i].RangeUpgradeInfo.RangeLevel;
+                shipped.PrimaryWeapons[i].DamageUpgradeInfo.DamageLevel = stored.PrimaryWeapons[i].DamageUpgradeInfo.DamageLevel;
+                shipped.PrimaryWeapons[i].ClipSizeUpgradeInfo.ClipSizeLevel = stored.PrimaryWeapons[i].ClipSizeUpgradeInfo.ClipSizeLevel;
+                shipped.PrimaryWeapons[i].RangeUpgradeInfo.RangeLevel = stored.PrimaryWeapons[i].RangeUpgradeInfo.RangeLevel;
             }
         }
 
-        for (int i = 0; i < qwa.SecondaryWeapons.Count; i++)
+        for (int i = 0; i < shipped.SecondaryWeapons.Count; i++)
         {
-            if (wa.SecondaryWeapons.Count > i)
+            if (stored.SecondaryWeapons.Count > i)
             {
-                qwa.SecondaryWeapons[i].IsOwned = wa.SecondaryWeapons[i].IsOwned;
+                shipped.SecondaryWeapons[i].IsOwned = stored.SecondaryWeapons[i].IsOwned;
 
-                qwa.SecondaryWeapons[i].DamageUpgradeInfo.DamageLevel = wa.SecondaryWeapons[i].DamageUpgradeInfo.DamageLevel;
-                qwa.SecondaryWeapons[i].ClipSizeUpgradeInfo.ClipSizeLevel = wa.SecondaryWeapons[i].ClipSizeUpgradeInfo.ClipSizeLevel;
-                qwa.SecondaryWeapons[i].RangeUpgradeInfo.RangeLevel = wa.SecondaryWeapons[i].RangeUpgradeInfo.RangeLevel;
+                shipped.SecondaryWeapons[i].DamageUpgradeInfo.DamageLevel = stored.SecondaryWeapons[i].DamageUpgradeInfo.DamageLevel;
+                shipped.SecondaryWeapons[i].ClipSizeUpgradeInfo.ClipSizeLevel = stored.SecondaryWeapons[i].ClipSizeUpgradeInfo.ClipSizeLevel;
+                shipped.SecondaryWeapons[i].RangeUpgradeInfo.RangeLevel = stored.SecondaryWeapons[i].RangeUpgradeInfo.RangeLevel;
             }
         }
 
         // The merged result is written back, so later loads see the updated defaults.
-        qwa.Save();
+        shipped.Save();
 
-        return qwa;
+        return shipped;
     }
 
     /// <summary>
