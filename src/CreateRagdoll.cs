@@ -90,7 +90,7 @@ public class CreateRagdoll : MonoBehaviour {
 		Vector2 o = new Vector2(Random.Range(0.0f, 1.0f), Random.Range(0.0f, 1.0f));
 		foreach (Renderer r in rs)
 		{
-			Material nm = Instantiate(dissovleMaterial) as Material;
+			Material nm = Instantiate(dissovleMaterial);
 			nm.mainTexture = r.material.mainTexture;
 			nm.color = r.material.color;
 			nm.SetTextureOffset("_DissolveTex", o);

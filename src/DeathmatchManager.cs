@@ -45,8 +45,8 @@ public class DeathmatchManager : LevelManager, IGUI
 					}
 				}
 				LevelManager.instance.AddScore (winner.ID, 400);
-				NetworkManager.CallRPCOthers ("EndGame", new object[]{(byte)0, winner.ID});
-				LevelManager.instance.EndGame ((byte)0, winner.ID);
+				NetworkManager.CallRPCOthers ("EndGame", new object[]{(byte)Team.None, winner.ID});
+				LevelManager.instance.EndGame ((byte)Team.None, winner.ID);
 			}
 			if (levelState == LevelState.WarmUp) {
 				SetStateEnd (8*60);

@@ -23,6 +23,6 @@ public static class ExtensionMethods {
 
 	public static Color ToColor( this Vector3 v ) {
 		// Components wrap modulo 256, so 300 becomes 44; alpha is always opaque.
-		return new Color32((byte)(v.x % 256f), (byte)(v.y % 256f), (byte)(v.z % 256f), (byte)(255) );
+		return new Color32((byte)(v.x % 256f), (byte)(v.y % 256f), (byte)(v.z % 256f), 255 );
 	}
 }

@@ -3,9 +3,7 @@ using System.IO;
 
 public static class FileTools {
 	public static string Read(string path) {
-		string text = string.Empty;
-		text = File.ReadAllText(path);
-		return text;
+		return File.ReadAllText(path);
 	}
 	
 	public static void Write( string path, string contents ) {

@@ -40,7 +40,7 @@ public class FlagManager : MonoBehaviour, IGUI
 
 				SetTeamColor (flagTeam);
 
-				if (PlayerPrefs.GetInt ("GameMode") != 3) {
+				if (PlayerPrefs.GetInt ("GameMode") != (int)GameMode.CaptureTheFlag) {
 						gameObject.SetActive (false);
 				}
 
@@ -90,7 +90,7 @@ public class FlagManager : MonoBehaviour, IGUI
 
 		private void PickupObject (NetworkSWAT player)
 		{
-				myPhotonView.RPC ("OnPickup", PhotonTargets.AllBufferedViaServer, player.photonView.viewID, (int)(byte)flagTeam);
+				myPhotonView.RPC ("OnPickup", PhotonTargets.AllBufferedViaServer, player.photonView.viewID, (int)flagTeam);
 		}
 		
 		private void UpdatePosition ()
@@ -142,7 +142,7 @@ public class FlagManager : MonoBehaviour, IGUI
 		public void DropFlag ()
 		{
 				if (PhotonNetwork.isMasterClient) {
-						myPhotonView.RPC ("OnDrop", PhotonTargets.AllBuffered, transform.position, (int)(byte)flagTeam);
+						myPhotonView.RPC ("OnDrop", PhotonTargets.AllBuffered, transform.position, (int)flagTeam);
 				}
 		}
 
@@ -159,7 +159,7 @@ public class FlagManager : MonoBehaviour, IGUI
 		{
 				if (PhotonNetwork.isMasterClient) {
 						LevelManager.instance.AddScore (carryingPlayer.photonView.owner.ID, 200f);
-						myPhotonView.RPC ("OnCapture", PhotonTargets.AllBuffered, (int)(byte)flagTeam);
+						myPhotonView.RPC ("OnCapture", PhotonTargets.AllBuffered, (int)flagTeam);
 						CaptureTheFlagManager.me.Score (GetOtherTeam (flagTeam));
 				}
 		}

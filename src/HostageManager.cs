@@ -49,7 +49,7 @@ public class HostageManager : MonoBehaviour, IGUI
 
 		t = transform;
 
-		if (PlayerPrefs.GetInt("GameMode") != 5)
+		if (PlayerPrefs.GetInt("GameMode") != (int)GameMode.HostageRescue)
 		{
 			gameObject.SetActive(false);
 		}

@@ -45,7 +45,7 @@ public class HostageRescueManager : LevelManager, IGUI
 		if (IsMasterClient ()) {
 			SetStateEnd (15);
 			var spawnIndex = Random.Range(0, spawnPoints.Count);
-			hostage = (GameObject)PhotonNetwork.Instantiate ("Hostage", spawnPoints [spawnIndex].position, spawnPoints [spawnIndex].rotation, 0);
+			hostage = PhotonNetwork.Instantiate ("Hostage", spawnPoints [spawnIndex].position, spawnPoints [spawnIndex].rotation, 0);
 		}
 
 		MapManager.instance.rescueZone = rescueZone;
@@ -57,8 +57,8 @@ public class HostageRescueManager : LevelManager, IGUI
 	void Update(){
 		if (levelState != LevelState.None && IsMasterClient () && IsStateTimeOver ()) {
 			if (levelState == LevelState.PlayingWave) {
-				NetworkManager.CallRPCOthers ("EndGame", new object[]{(byte)1, -1});
-				LevelManager.instance.EndGame ((byte)1, -1);
+				NetworkManager.CallRPCOthers ("EndGame", new object[]{(byte)Team.Red, -1});
+				LevelManager.instance.EndGame ((byte)Team.Red, -1);
 			}
 			if (levelState == LevelState.WarmUp) {
 				SetStateEnd (10*60);

@@ -34,7 +34,6 @@ public static class TransformExtension {
 
 	 public static Transform[] GetAllChildrenRecursively( this Transform t ) 
 	 {
-		  Transform[] objects = t.gameObject.GetComponentsInChildren<Transform>();
-		  return objects;
+		  return t.gameObject.GetComponentsInChildren<Transform>();
 	 }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Infection mode: a 15 s warm-up, then a 600 s round. When time runs out, the round always ends
-/// with team byte 2.
+/// with Blue as the winning team.
 /// </summary>
 public class ZombieInfectionManager : LevelManager, IGUI
 {
@@ -74,10 +74,10 @@ public class ZombieInfectionManager : LevelManager, IGUI
 				if(levelState == LevelState.PlayingWave)
 				{		
 					
-					// The winner byte sent is always 2, the same to every client, whatever the
+					// The winner sent is always Blue, the same to every client, whatever the
 					// teams hold.
-					NetworkManager.CallRPCOthers("EndGame", (byte)2, -1);
-					LevelManager.instance.EndGame(2, -1);
+					NetworkManager.CallRPCOthers("EndGame", (byte)Team.Blue, -1);
+					LevelManager.instance.EndGame((byte)Team.Blue, -1);
 				}
 				
 				//if warmup start game

@@ -154,7 +154,7 @@ public static class PhotonHost
 				view.viewID = NewViewId(ownerId);
 				view.ownerId = ownerId;
 			}
-			return (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
+			return UnityEngine.Object.Instantiate(prefab, position, rotation);
 		}
 		finally
 		{

@@ -217,7 +217,7 @@ namespace UnityEngine {
 	public static class Random {
 		static System.Random rng = new System.Random(0);
 		public static void InitState(int seed) { rng = new System.Random(seed); }
-		public static float value => (float)rng.Next(0, 16777217) / 16777216f;
+		public static float value => rng.Next(0, 16777217) / 16777216f;
 		public static int Range(int min, int max) => min >= max ? min : rng.Next(min, max);
 		public static float Range(float min, float max) => min + (max - min) * value;
 	}
