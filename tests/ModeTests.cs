@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The multiplayer rounds of each game mode (jobs 1-5), the local client as Photon's master, a remote "Bob".
+// The multiplayer rounds of each game mode, the local client as Photon's master, a remote "Bob".
 public class ModeTests
 {
 	static LevelManager Level => LevelManager.instance;

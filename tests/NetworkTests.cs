@@ -3,7 +3,7 @@ using ExitGames.Client.Photon;
 using UnityEngine;
 using Xunit;
 
-// Jobs 6-12: death and respawn, joining, master switch, remote players, ping meter, game log, first aid kit.
+// Death and respawn, joining, master switch, remote players, ping meter, game log, first aid kit.
 public class NetworkTests
 {
 	const int MyView = 1001;
@@ -16,7 +16,7 @@ public class NetworkTests
 		Scenes.Start("deathmatch");
 		PhotonHost.AddPlayer(2, "Bob");
 		Host.Run(1f);
-		PhotonHost.Deliver(2, MyView, "ReceiveDamageFromPlayerRPC", 150f, 2, (byte)0, "Head", Vector3.forward, 10);
+		PhotonHost.Deliver(2, MyView, "ReceiveDamageFromPlayerRPC", 150f, 2, (byte)Team.None, "Head", Vector3.forward, 10);
 		Host.Step();
 		Assert.Equal(PlayerState.Dead, LevelManager.instance.playerState);
 		Assert.True(Host.Drew("YOU ARE DEAD"));
@@ -203,7 +203,7 @@ public class NetworkTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---------------------------------------------------------------- rules the jobs rest on
+	// ---------------------------------------------------------------- rules
 
 	// Every mode revives its dead player; the ragdoll the others get wears the mode's outfit.
 	[Theory]
@@ -218,7 +218,7 @@ public class NetworkTests
 		PhotonHost.AddPlayer(2, "Bob");
 		Host.Run(1f);
 		PlayerManager.SetTeam(1, team);
-		PhotonHost.Deliver(2, MyView, "ReceiveDamageFromPlayerRPC", 150f, 2, (byte)0, "Head", Vector3.forward, 10);
+		PhotonHost.Deliver(2, MyView, "ReceiveDamageFromPlayerRPC", 150f, 2, (byte)Team.None, "Head", Vector3.forward, 10);
 		Host.Step();
 		Assert.Equal(outfit, LastSent("KillSelf").Args[3]);
 		Assert.True(Host.Drew("RESPAWN IN 5"));
@@ -296,7 +296,7 @@ public class NetworkTests
 		if (screen == "shop")
 			EasyButton.Down("ShopButton");
 		else
-			PhotonHost.Deliver(2, 1, "EndGame", (byte)0, 1);
+			PhotonHost.Deliver(2, 1, "EndGame", (byte)Team.None, 1);
 		Host.Step(2);
 		Assert.False(Host.Drew("Ann scored"));
 		Assert.Empty(Host.Exceptions);
@@ -347,8 +347,8 @@ public class NetworkTests
 		PhotonHost.AddPlayer(2, "Bob");
 		Host.Run(1f);
 		LevelManager.instance.GoBackToMenu();
-		int busy = PhotonHost.Sent.FindIndex(r => r.Method == "SyncPlayerProperty" && (int)r.Args[1] == (int)PlayerParams.busy);
-		Assert.InRange(busy, 0, PhotonHost.Sent.FindIndex(r => r.Method == "TransferMaster"));
+		int busyIndex = PhotonHost.Sent.FindIndex(r => r.Method == "SyncPlayerProperty" && (int)r.Args[1] == (int)PlayerParams.busy);
+		Assert.InRange(busyIndex, 0, PhotonHost.Sent.FindIndex(r => r.Method == "TransferMaster"));
 		Assert.Equal(1, PhotonHost.RoomsLeft);
 
 		Scenes.Start("deathmatch", localId: 3, masterId: 1);

@@ -8,9 +8,9 @@ using Xunit;
 // survival barriers.
 public class PlayerTests
 {
-	static LevelManager L { get { return LevelManager.instance; } }
-	static InputControl Ctl { get { return L.fpsPlayer.GetComponent<InputControl>(); } }
-	static WeaponBehavior Weapon { get { return L.playerWeapons.CurrentWeaponBehaviorComponent; } }
+	static LevelManager Level { get { return LevelManager.instance; } }
+	static InputControl Control { get { return Level.fpsPlayer.GetComponent<InputControl>(); } }
+	static WeaponBehavior Weapon { get { return Level.playerWeapons.CurrentWeaponBehaviorComponent; } }
 
 	// Starts a mode with the given PlayerPrefs already stored (as the menu leaves them); returns the data path.
 	static string Start(string mode, params (string key, float value)[] prefs)
@@ -31,7 +31,7 @@ public class PlayerTests
 
 	static void OpenShop(int coins)
 	{
-		L.ScoreUpdate(coins, 0);
+		Level.ScoreUpdate(coins, 0);
 		Assert.True(EasyButton.Down("ShopButton"));
 		Host.Step();
 	}
@@ -40,11 +40,9 @@ public class PlayerTests
 	static void Remote(Vector3 offset, Team team)
 	{
 		PhotonHost.AddPlayer(2, "Bob");
-		PhotonHost.Spawn("Player", 2, L.fpsPlayer.transform.position + offset, Quaternion.identity);
+		PhotonHost.Spawn("Player", 2, Level.fpsPlayer.transform.position + offset, Quaternion.identity);
 		PhotonHost.Deliver(2, 1, "SyncPlayerProperty", 2, (int)PlayerParams.team, (int)team);
 	}
-
-	// ------------------------------------------------------------------ jobs
 
 	[Fact]
 	public void ShopBuysUpgradesAndKeepsProgressForTheNextStart()
@@ -55,24 +53,24 @@ public class PlayerTests
 		Click("»");
 		Assert.True(Host.Drew("Shotgun"));
 		Click("Buy for ©600");
-		Assert.Equal(9, L.playerWeapons.currentWeapon);
+		Assert.Equal(9, Level.playerWeapons.currentWeapon);
 		Click("(+) ©200");
 		Assert.Equal(55f, Weapon.damage);
 		Assert.Equal(200, PlayerPrefs.GetInt("Coins"));
 		Click("CLOSE");
-		Assert.False(L.shopManager.isShopOn);
+		Assert.False(Level.shopManager.isShopOn);
 		Assert.Empty(Host.Exceptions);
 
 		Scenes.Start("deathmatch", dataPath: dir);
 		Host.Run(1f);
-		Assert.Equal(9, L.playerWeapons.currentWeapon);
+		Assert.Equal(9, Level.playerWeapons.currentWeapon);
 		OpenShop(0);
 		Click("»");
 		Assert.True(Host.Drew("©200"));
 		Assert.True(Host.Drew("Equip Weapon"));
 		Assert.True(Host.Drew("(+) ©400"));
 		Click("Equip Weapon");
-		Assert.Equal(9, L.playerWeapons.currentWeapon);
+		Assert.Equal(9, Level.playerWeapons.currentWeapon);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -82,7 +80,7 @@ public class PlayerTests
 		Start("deathmatch");
 		Remote(new Vector3(10, 0, 0), Team.None);
 		MapManager radar = MapManager.instance;
-		L.fpsPlayer.transform.position = new Vector3(50, 1, 0);
+		Level.fpsPlayer.transform.position = new Vector3(50, 1, 0);
 		radar.MouseLookComponent.transform.localRotation = Quaternion.Euler(0, 90, 0);
 		Host.Step(2);
 		Material map = radar.map.GetComponent<Renderer>().material;
@@ -104,23 +102,23 @@ public class PlayerTests
 		EasyButton.Down("ReloadButton");
 		EasyButton.Down("SwitchWeaponsButton");
 		Host.Step();
-		Assert.Equal(0.875f, Ctl.moveX, 3);
-		Assert.Equal(1.75f, Ctl.moveY, 3);
-		Assert.Equal(2f, Ctl.lookX, 3);
-		Assert.True(Ctl.reloadPress && Ctl.selectNextPress);
+		Assert.Equal(0.875f, Control.moveX, 3);
+		Assert.Equal(1.75f, Control.moveY, 3);
+		Assert.Equal(2f, Control.lookX, 3);
+		Assert.True(Control.reloadPress && Control.selectNextPress);
 		EasyJoystick.Move("Look", new Vector2(0.5f, 0));
 		Host.Step();
-		Assert.Equal(0.5f, Ctl.lookX, 3);
+		Assert.Equal(0.5f, Control.lookX, 3);
 		EasyJoystick.Release("MoveJoystick");
 		EasyJoystick.Release("Look");
 		Host.Step();
-		Assert.Equal(Vector2.zero, new Vector2(Ctl.moveX, Ctl.moveY));
-		Assert.Equal(Vector2.zero, new Vector2(Ctl.lookX, Ctl.lookY));
+		Assert.Equal(Vector2.zero, new Vector2(Control.moveX, Control.moveY));
+		Assert.Equal(Vector2.zero, new Vector2(Control.lookX, Control.lookY));
 		Host.Run(15f);
 		Assert.True(EasyButton.Down("PrimaryFireButton"));
-		Assert.True(Ctl.fireHold);
+		Assert.True(Control.fireHold);
 		EasyButton.Up("PrimaryFireButton");
-		Assert.False(Ctl.fireHold);
+		Assert.False(Control.fireHold);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -165,9 +163,9 @@ public class PlayerTests
 	public void HealthPackButtonUsesOneBoughtPackToHeal()
 	{
 		Start("deathmatch", ("HealthPack", 2));
-		L.fpsPlayer.ApplyDamage(60, 2, 0);
+		Level.fpsPlayer.ApplyDamage(60, 2, 0);
 		Assert.True(EasyButton.Down("HealthPackButton"));
-		Assert.Equal(100f, L.fpsPlayer.hitPoints);
+		Assert.Equal(100f, Level.fpsPlayer.hitPoints);
 		Assert.Equal(1, PlayerPrefs.GetInt("HealthPack"));
 		Assert.Empty(Host.Exceptions);
 	}
@@ -186,9 +184,9 @@ public class PlayerTests
 		Host.Run(2f);
 		Assert.Equal(100f, barrier.Health);
 		Assert.All(barrier.barriers, p => Assert.True(p.GetComponent<Rigidbody>().isKinematic));
-		Assert.Equal(20, L.coins);
+		Assert.Equal(20, Level.coins);
 		Assert.StartsWith("Restore", barrier.GetComponent<AudioSource>().clip.name);
-		Assert.False(L.isRepairing);
+		Assert.False(Level.isRepairing);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -206,11 +204,11 @@ public class PlayerTests
 			Assert.False(Drawn(button).Enabled);
 			Click(button);
 		}
-		Assert.Equal(10, L.coins);
-		Assert.False(L.weaponAttributes.PrimaryWeapons[1].IsOwned);
-		Assert.Equal(8, L.playerWeapons.currentWeapon);
+		Assert.Equal(10, Level.coins);
+		Assert.False(Level.weaponAttributes.PrimaryWeapons[1].IsOwned);
+		Assert.Equal(8, Level.playerWeapons.currentWeapon);
 		Assert.Equal(90, Weapon.ammo);
-		Assert.Equal(0, L.weaponAttributes.PrimaryWeapons[0].DamageLevel);
+		Assert.Equal(0, Level.weaponAttributes.PrimaryWeapons[0].DamageLevel);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -227,7 +225,7 @@ public class PlayerTests
 		Click("(+) ©300");
 		Assert.Equal(30f, Weapon.damage);
 		Assert.False(Drawn("Full").Enabled);
-		Assert.Equal(2000 - 7 * 20 - 150 - 300, L.coins);
+		Assert.Equal(2000 - 7 * 20 - 150 - 300, Level.coins);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -253,7 +251,7 @@ public class PlayerTests
 		Host.Step();
 		Assert.DoesNotContain("Enemy", Icons());
 		Renderer map = MapManager.instance.map.GetComponent<Renderer>();
-		L.fpsPlayer.ApplyDamage(200, 2, 0);
+		Level.fpsPlayer.ApplyDamage(200, 2, 0);
 		Host.Step(2);
 		Assert.DoesNotContain("Player", Icons());
 		Assert.False(map.enabled);
@@ -268,16 +266,16 @@ public class PlayerTests
 	{
 		Start("deathmatch");
 		EasyButton.Down("PrimaryFireButton");
-		Assert.False(Ctl.fireHold);
+		Assert.False(Control.fireHold);
 		Host.Run(15f);
-		L.fpsPlayer.ApplyDamage(200, 2, 0);
+		Level.fpsPlayer.ApplyDamage(200, 2, 0);
 		Host.Run(5.5f);
-		Assert.Equal(PlayerState.Invulnerable, L.playerState);
+		Assert.Equal(PlayerState.Invulnerable, Level.playerState);
 		Assert.True(EasyButton.Down("PrimaryFireButton"));
-		Assert.False(Ctl.fireHold);
+		Assert.False(Control.fireHold);
 		Host.Run(3f);
 		EasyButton.Press("PrimaryFireButton");
-		Assert.True(Ctl.fireHold);
+		Assert.True(Control.fireHold);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -289,13 +287,13 @@ public class PlayerTests
 		EasyTouch.Touch(TouchPhase.Began, 0, new Vector2(1000, 300), Vector2.zero);
 		EasyTouch.Touch(TouchPhase.Moved, 0, new Vector2(1010, 300), new Vector2(12.8f, 0));
 		Host.Run(9.5f);
-		Assert.Equal(0f, Ctl.moveY);
-		Assert.NotEqual(0f, Ctl.lookX);
+		Assert.Equal(0f, Control.moveY);
+		Assert.NotEqual(0f, Control.lookX);
 		Host.Run(6f);
-		Assert.NotEqual(0f, Ctl.moveY);
+		Assert.NotEqual(0f, Control.moveY);
 		Assert.True(EasyButton.Down("PauseButton"));
 		Host.Step();
-		Assert.Equal(new[] { 0f, 0f, 0f, 0f }, new[] { Ctl.moveX, Ctl.moveY, Ctl.lookX, Ctl.lookY });
+		Assert.Equal(new[] { 0f, 0f, 0f, 0f }, new[] { Control.moveX, Control.moveY, Control.lookX, Control.lookY });
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -309,18 +307,18 @@ public class PlayerTests
 		Host.SetAxis("Joystick Move X", 1);
 		Host.SetAxis("Joystick Look X", 1);
 		Host.Step(10);
-		Assert.Equal(on * 1.75f, Ctl.moveX, 2);
-		Assert.Equal(on * 1f, Ctl.lookX, 2);
+		Assert.Equal(on * 1.75f, Control.moveX, 2);
+		Assert.Equal(on * 1f, Control.lookX, 2);
 		Host.PressMouse(4);
 		Host.Step();
-		Assert.False(Ctl.reloadPress);	// a mouse button is no pad button
+		Assert.False(Control.reloadPress);	// a mouse button is no pad button
 		Host.PressKey(KeyCode.JoystickButton0 + 4);
 		Host.PressKey(KeyCode.JoystickButton0 + 5);
 		Host.Step();
-		Assert.Equal(on == 1, Ctl.reloadPress && Ctl.selectNextPress);
+		Assert.Equal(on == 1, Control.reloadPress && Control.selectNextPress);
 		Host.PressKey(KeyCode.JoystickButton0 + 6);
 		Host.Step();
-		Assert.Equal(on == 1, L.isPaused);
+		Assert.Equal(on == 1, Level.isPaused);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -328,10 +326,10 @@ public class PlayerTests
 	public void NoHealthPackBoughtNothingHeals()
 	{
 		Start("deathmatch");
-		L.fpsPlayer.ApplyDamage(60, 2, 0);
+		Level.fpsPlayer.ApplyDamage(60, 2, 0);
 		Assert.False(EasyButton.Down("HealthPackButton"));
-		L.UseHealthPack();
-		Assert.Equal(40f, L.fpsPlayer.hitPoints);
+		Level.UseHealthPack();
+		Assert.Equal(40f, Level.fpsPlayer.hitPoints);
 		Assert.Equal(0, PlayerPrefs.GetInt("HealthPack"));
 		Assert.Empty(Host.Exceptions);
 	}
@@ -383,9 +381,9 @@ public class PlayerTests
 		barrier.DamageBarrier(30);
 		Host.HoldKey(pad3, true);
 		Host.Step(2);
-		Assert.True(L.isRepairing && FPSPlayer.me.repairSoundOn);
+		Assert.True(Level.isRepairing && FPSPlayer.me.repairSoundOn);
 		barrier.DamageBarrier(10);
-		Assert.False(L.isRepairing || FPSPlayer.me.repairSoundOn);
+		Assert.False(Level.isRepairing || FPSPlayer.me.repairSoundOn);
 		barrier.ResetBarrier();
 		Assert.Equal(0, Fallen(barrier));
 		barrier.DamageBarrier(60);
@@ -401,7 +399,7 @@ public class PlayerTests
 
 		PhotonHost.Deliver(2, 1, "ScoreUpdate", 50f, 1);
 		Assert.Equal(1, SurvivalManager.me.killedZombies);
-		Assert.Equal(60, L.coins);
+		Assert.Equal(60, Level.coins);
 		Assert.Empty(Host.Exceptions);
 	}
 }

@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 18-26: customize screen, ragdoll, light tint, slow motion, ad banner, console, screenshot,
+// The customize screen, ragdoll, light tint, slow motion, ad banner, console, screenshot,
 // visibility check, small parts.
 public class ToolTests
 {
@@ -25,7 +25,7 @@ public class ToolTests
 
 	static Material BodyMaterial(GameObject player) { return player.GetComponent<NetworkSWAT>().meshRenderers[0].sharedMaterials[0]; }
 
-	// 18 customize
+	// customize
 	[Fact]
 	public void CustomizeBrowsesBuysAndEditsTheName()
 	{
@@ -87,7 +87,7 @@ public class ToolTests
 		Assert.Equal(1, PlayerPrefs.GetInt("SelectedOutfit"));
 	}
 
-	// 19 ragdoll
+	// ragdoll
 	[Fact]
 	public void KilledPlayerBecomesARagdollThatDissolvesAndGoes()
 	{
@@ -120,7 +120,7 @@ public class ToolTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// 20 light tint: level1's grid has its root at (-10,0,-10), cells of 20; the cell at z 10 is red.
+	// light tint: level1's grid has its root at (-10,0,-10), cells of 20; the cell at z 10 is red.
 	[Theory]
 	[InlineData(-10, 0, 0, 0.901f)]			// halfway between the white and the red cell
 	[InlineData(-100, -50, -100, 1.75f)]	// outside the grid: the nearest edge cell (white)
@@ -167,7 +167,7 @@ public class ToolTests
 		finally { Host.ResourcesFolder = shipped; CultureInfo.CurrentCulture = culture; }
 	}
 
-	// 21 slow motion
+	// slow motion
 	[Fact]
 	public void SlowMotionSlowsTimeThenRestoresIt()
 	{
@@ -187,7 +187,7 @@ public class ToolTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// 22 ad banner
+	// ad banner
 	static AdNetAds StartCustomizeWithAd(string servicePath, string dataPath = null)
 	{
 		Scenes.AdServicePath = servicePath;
@@ -266,7 +266,7 @@ public class ToolTests
 		finally { first.Stop(); second.Stop(); }
 	}
 
-	// 23 console
+	// console
 	[Fact]
 	public void ConsoleTogglesAndLogsTypedCommands()
 	{
@@ -306,7 +306,7 @@ public class ToolTests
 		Assert.EndsWith("\n" + new string('b', 2000), contents);
 	}
 
-	// 24 screenshot
+	// screenshot
 	[Fact]
 	public void ZOrRightMouseSavesNumberedScreenshots()
 	{
@@ -330,7 +330,7 @@ public class ToolTests
 		finally { Directory.SetCurrentDirectory(before); Directory.Delete(dir, true); }
 	}
 
-	// 25 visibility check
+	// visibility check
 	static GameObject Cube(string name, Vector3 position, bool collider = true, string shader = "Standard")
 	{
 		GameObject g = new GameObject(name);
@@ -371,7 +371,7 @@ public class ToolTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// 26 small parts
+	// small parts
 	class Drawing : IGUI { public string text; public void OnDGUI() { DGUI.Label(20, 10, 10, 2, text, DGUI.HAlign.CENTER); } }
 
 	[Fact]
