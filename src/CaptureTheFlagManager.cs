@@ -49,8 +49,7 @@ public class CaptureTheFlagManager : LevelManager, IGUI
 
 	void Update()
 	{
-		bool condition = (levelState != LevelState.None) && IsMasterClient() && IsStateTimeOver();
-		if(condition)
+		if((levelState != LevelState.None) && IsMasterClient() && IsStateTimeOver())
 		{
 			if (levelState == LevelState.PlayingWave)
 			{

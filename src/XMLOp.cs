@@ -20,13 +20,13 @@ public class XMLOp
 
     public static List<T> DeserializeListFromString<T>(string fileContents)
     {
-        var x = new XmlSerializer(typeof(List<T>));
+        var serializer = new XmlSerializer(typeof(List<T>));
 
         TextReader reader = new StringReader(fileContents);
         System.Xml.XmlTextReader xmlReader = new System.Xml.XmlTextReader(reader);
         // With no XmlResolver set, external entities and DTDs in the text are not fetched.
         xmlReader.XmlResolver = null;
-        var result = (List<T>)x.Deserialize(xmlReader);
+        var result = (List<T>)serializer.Deserialize(xmlReader);
         reader.Close();
 
         return result;
@@ -35,12 +35,12 @@ public class XMLOp
     public static System.Object DeserializeFromXML<T>(string path)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(T));
-        System.Object x;
+        System.Object result;
         // Unlike the string readers, this reads the file stream directly and sets no XmlResolver.
         using (StreamReader reader = new StreamReader(path))
-            x = serializer.Deserialize(reader.BaseStream);
+            result = serializer.Deserialize(reader.BaseStream);
 
-        return x;
+        return result;
     }
 
     /// <summary>
@@ -48,12 +48,12 @@ public class XMLOp
     /// </summary>
     public static System.Object DeserializeFromString<T>(string fileContents)
     {
-        var x = new XmlSerializer(typeof(T));
+        var serializer = new XmlSerializer(typeof(T));
 
         TextReader reader = new StringReader(fileContents);
         System.Xml.XmlTextReader xmlReader = new System.Xml.XmlTextReader(reader);
         xmlReader.XmlResolver = null;
-        var result = x.Deserialize(xmlReader);
+        var result = serializer.Deserialize(xmlReader);
         reader.Close();
         xmlReader.Close();
 
